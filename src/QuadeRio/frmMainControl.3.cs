@@ -1,0 +1,932 @@
+using System;
+using System.ComponentModel;
+using System.Windows.Forms;
+using System.IO;
+using System.Security.Principal;
+using Microsoft.Win32;
+using Aspose.Email.Storage.Mbox;
+using Aspose.Email.Storage.Pst;
+using Aspose.Email.Mail;
+using SautinSoft;
+using ICSWIZARD;
+
+namespace QuadeRio
+{
+	public partial class frmMainControl : System.Windows.Forms.Form
+	{
+		/// <summary>
+		/// Converts every file in srcMboxFiles to PDF under the destination, mirroring the source
+		/// folder tree. It then saves settings, reports the result, opens the destination and
+		/// starts the page returned by writehtml. Any exception ends the batch with only the error
+		/// text shown, and files already written remain.
+		/// </summary>
+		private void MboxToPDF()
+		{
+			try
+			{
+				int strDirLen = this.strSourceDirectory .Length;
+				
+				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				{
+					// Cancellation is checked only between files; a file in progress always runs
+					// to completion.
+					if (this.blCancelProcess )
+						break;
+					// The trial cap is checked before each file, so a file already started is
+					// finished. This loop never increments iCounterDemo, so the cap only takes
+					// effect if the counter advances during conversion.
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						// Holds the file name with its extension. When the path has no backslash,
+						// it keeps the value from the previous file.
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					
+					string parDir = string.Empty;
+					// The destination gets a folder named after the last segment of the source
+					// path, so "C:\Mail" with destination "D:\Out" yields "D:\Out\Mail". Errors
+					// while creating it are ignored here.
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+                        				
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+					// Assumes every listed file path starts with strSourceDirectory followed by a
+					// backslash. For example, source "C:\Mail" and file
+					// "C:\Mail\2019\Q1\Inbox.mbox" give "2019\Q1\Inbox.mbox". A shorter path makes
+					// Substring throw, and the outer catch then ends the whole batch.
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					// Subfolders are rebuilt only when the source path holds a backslash.
+					// Otherwise every file is written straight into the destination root and the
+					// source tree is flattened.
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							// Each pass takes one folder segment off the front of the relative
+							// path. The last segment is the file name, which has no backslash
+							// after it and so ends the loop. "2019\Q1\Inbox.mbox" creates
+							// dest\Mail\2019 and then dest\Mail\2019\Q1, and the output folder
+							// passed on is the deepest one.
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							// Both branches extend the path in the same way; only a missing folder
+							// is created. Unlike the top folder above, a failure here is not
+							// swallowed and aborts every remaining file.
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					// The second argument is the only thing that differs between the format loops:
+					// 1 here, 2 for HTML, 4 for RTF, 5 for XML, 6 for MSG, 7 for DOC and 8 for
+					// DOCX.
+					ReadFolderStructure(i,1,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+				}
+
+				// The summary is shown after both a cancel and a normal finish; only the leading
+				// text differs.
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				// Settings are saved before the dialog, so they persist even if the later steps
+				// fail.
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				// The folder is opened only if it exists, which it may not if nothing was written.
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				// Failure to start the page from writehtml is ignored, so the user sees no error
+				// after the summary.
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+                }
+                catch { }
+			}
+			catch(Exception err)
+			{
+				// Reached for any uncaught error in the batch; no summary is shown, settings are
+				// not saved and the destination is not opened.
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+		}
+		/// <summary>
+		/// Same steps as MboxToPDF with a while loop; cnt must advance at the bottom of the loop,
+		/// or the same file would be converted forever.
+		/// </summary>
+		private void MboxToHTML()
+		{
+			try
+			{
+				int strDirLen = this.strSourceDirectory .Length;
+				int cnt = 0;
+				while(cnt < this.srcMboxFiles.Count)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[cnt].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[cnt].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					string parDir = string.Empty;
+					
+					int intIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(intIndex!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(intIndex+1);
+						outhtmlFileName = parDir;
+					
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+
+					string strRelativePath = this.srcMboxFiles[cnt].ToString().Substring(strDirLen+1);
+					intIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(intIndex!=-1)
+					{
+						while(intIndex!=-1)
+						{
+							intIndex = strRelativePath.IndexOf('\\');
+							if (intIndex == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,intIndex);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,intIndex+1);
+						}
+					}
+
+					ReadFolderStructure(cnt,2,null,outhtmlFileName,this.srcMboxFiles[cnt].ToString(),"");										
+					// Every path through the loop body that does not break reaches this line.
+					cnt++;
+				}
+
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+                }
+                catch { }
+			}
+			catch(Exception err)
+			{
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+
+		}
+
+        /// <summary>
+        /// Same steps as MboxToPDF, followed by a single release of msw after all files.
+        /// </summary>
+        private void MboxToRTF()
+		{
+			try
+			{
+				int strDirLen = this.strSourceDirectory .Length;
+				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					string parDir = string.Empty;
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+					
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					ReadFolderStructure(i,4,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+				}
+
+				// msw is released once for the whole run, not per file, and set to null so later
+				// null checks see it as gone. This runs after a cancel or a trial-limit break as
+				// well.
+				if (msw != null)
+				{
+					this.msw.Dispose();
+					this.msw = null;
+				}
+
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+                }
+                catch { }
+            }
+			catch(Exception err)
+			{
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+		}		
+
+		/// <summary>
+		/// Same steps as MboxToPDF, but Word is started once before the loop and closed once after
+		/// it.
+		/// </summary>
+		private void MboxToDOC()
+		{
+			try
+			{
+				///////////////////////////////
+				//Start using Word Component
+				///////////////////////////////
+				try
+				{
+					//Init UseOffice.Net component:
+					this.ap = new UseOffice();
+
+					// Exceptions while creating the component or setting Serial are ignored, and
+					// processing continues.
+					this.ap.Serial = GlobalClass.LOADSTRING(1482);
+				}
+				catch{}
+
+				int nRes;	
+				try
+				{
+					nRes = this.ap.InitWord();
+					// A result of 4 shows a message and leaves before any file is touched, so no
+					// summary is shown and no settings are saved.
+					if (nRes == 4)
+					{
+						string errMsg = GlobalClass.LOADSTRING(1505);
+						DialogResult error = TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
+						return;
+					}
+				}
+				catch{}
+				///////////////////////////////
+				int strDirLen = this.strSourceDirectory .Length;
+				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					string parDir = string.Empty;
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+						
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					ReadFolderStructure(i,7,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");		
+				}
+				try
+				{
+					// Word is closed after a normal finish, a cancel or a trial-limit break, and
+					// before the summary dialog. Errors on close are ignored so the summary still
+					// appears.
+					this.ap.CloseWord();
+				}
+				catch{}
+
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+				}
+				catch{}
+			}
+			catch(Exception err)
+			{
+				// Reaching here skips CloseWord, so Word stays open for this run.
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+		}
+		/// <summary>
+		/// Same as MboxToDOC with a while loop; i must advance at the bottom of the loop.
+		/// </summary>
+		private void MboxToDOCX()
+		{
+			try
+			{
+				///////////////////////////////
+				//Start using Word Component
+				///////////////////////////////
+				try
+				{
+					//Init UseOffice.Net component:
+					this.ap = new UseOffice();
+
+					this.ap.Serial = GlobalClass.LOADSTRING(1482);
+				}
+				catch{}
+
+				int nRes;	
+				try
+				{
+					// A result of 4 stops the run before any file is processed.
+					nRes = this.ap.InitWord();
+					if (nRes == 4)
+					{
+						string errMsg = GlobalClass.LOADSTRING(1505);
+						DialogResult error = TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
+						return;
+					}
+				}
+				catch{}
+				///////////////////////////////
+				int strDirLen = this.strSourceDirectory .Length;
+				int i = 0;
+				while (i < this.srcMboxFiles.Count)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					
+					string parDir = string.Empty;
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+						
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					ReadFolderStructure(i,8,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					i++;
+				}
+				try
+				{
+					// Word is closed once, after all files, whether the loop finished, was
+					// cancelled or hit the trial limit.
+					this.ap.CloseWord();
+				}
+				catch{}
+
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+				}
+				catch{}
+			}
+			catch(Exception err)
+			{
+				MessageBox.Show(err.Message);
+			}
+		}
+		/// <summary>
+		/// Same steps as MboxToPDF with a while loop; i must advance at the bottom of the loop.
+		/// </summary>
+		private void MboxToXML()
+		{
+			try
+			{
+				int strDirLen = this.strSourceDirectory .Length;
+				int i = 0;
+				while (i < this.srcMboxFiles.Count)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					
+					string parDir = string.Empty;
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+                        
+                        try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					ReadFolderStructure(i,5,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");																		
+					// Without this increment the same file would be reprocessed endlessly.
+					i++;
+				}
+	
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+				}
+				catch{}
+			}
+			catch(Exception err)
+			{
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+		}
+		/// <summary>
+		/// Same steps as MboxToPDF; only the format argument passed to ReadFolderStructure differs.
+		/// </summary>
+		private void MboxToMSG()
+		{
+			try
+			{
+				int strDirLen = this.strSourceDirectory .Length;
+				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				{
+					if (this.blCancelProcess)
+						break;
+					if (this.blDemo)
+					{
+						if (this.iCounterDemo >= 5)
+							break;
+					}
+					
+					///////////////////////////////////////
+					//Getting path and file name
+					///////////////////////////////////////
+					string mboxFileName = string.Empty;
+					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					if (n != -1)
+					{
+						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						this.strEmailSubject = mboxFileName;
+						n = mboxFileName.ToString().LastIndexOf('.');
+						if (n != -1)
+							mboxFileName = mboxFileName.ToString().Substring(0,n);
+					}
+
+					///////////////////////////////////////
+					// Creating the folders structure
+					///////////////////////////////////////
+					string outhtmlFileName = string.Empty;
+					
+					string parDir = string.Empty;
+					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						parDir = this.strSourceDirectory.ToString().Substring(num+1);
+						outhtmlFileName = parDir;
+						
+						try
+						{
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+							if (!Directory.Exists(outhtmlFileName))
+							{
+								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+						}
+						catch{}
+					}
+					else
+					{
+						outhtmlFileName = this.txtDestinationDir.Text;
+					}
+				
+
+					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
+					if(num!=-1)
+					{
+						while(num!=-1)
+						{
+							num = strRelativePath.IndexOf('\\');
+							if (num == -1)
+								break;
+							string tempStr = strRelativePath.Substring(0,num);
+							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								System.IO.Directory.CreateDirectory(outhtmlFileName);
+							}
+							else
+							{
+								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+							}
+							strRelativePath = strRelativePath.Remove(0,num+1);
+						}
+					}
+					ReadFolderStructure(i,6,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");													
+				}
+
+				string msg;
+				if (this.blCancelProcess)
+					msg = GlobalClass.LOADSTRING(129);
+				else
+					msg = GlobalClass.LOADSTRING(168);
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
+				SaveSettingsToReg();
+				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				if (blDemo)
+				{
+					msg = GlobalClass.LOADSTRING(304);
+					result = TopMostMessageBox.Show(msg,strMessageBoxCaption);
+				}
+				if(Directory.Exists(outDir))
+					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
+				try
+				{
+					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+				}
+				catch{}
+			}
+			catch(Exception err)
+			{
+				DialogResult result = MessageBox.Show(err.Message);
+			}
+		}
+	}
+}

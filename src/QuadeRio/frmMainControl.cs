@@ -1,0 +1,453 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Collections;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Aspose.Email.Storage.Pst;
+
+namespace QuadeRio
+{
+	public partial class frmMainControl : Form
+	{
+		private int iCounter = 0;
+
+		private Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxWriter;
+
+		private string SortMethodName = string.Empty;
+
+		private string strLastFolderName = string.Empty;
+
+		private SautinSoft.UseOffice useOffice1;
+
+		public ArrayList srcMboxFiles = new ArrayList();
+
+		public List<string> ListSelectedPath;
+
+		public bool blProfessionalEd = false;
+
+		public string strApplicationTitle;
+
+		public string strMessageBoxCaption;
+
+		private string strOutputFileName;
+
+		private string OutLookFormat = string.Empty;
+
+		public string strSourceDirectory;
+
+		public bool blDemo;
+
+		public string GlobalFolderName = string.Empty;
+
+		private ArrayList arListEml = new ArrayList();
+
+		private bool IsBreakMe;
+
+		private Thread TextConversionThread;
+
+		private string strCurrentMboxFileName;
+
+		private int index = 1;
+
+		private ArrayList strFolderArray = new ArrayList();
+
+		private int iSortUnsortedBy;
+
+		private int iSortDuplicateBy;
+
+		private IContainer components = null;
+
+		public DataGridView dataGridView1;
+
+		private ProgressBar progressBar1;
+
+		private OpenFileDialog openFileDialog1;
+
+		private TextBox txtSelectedFilePath;
+
+		private SaveFileDialog saveFileDialog1;
+
+		private RadioButton rdbFiles;
+
+		private TextBox txtOutputStorePath;
+
+		private Label label4;
+
+		private Label label5;
+
+		private Button button5;
+
+		private FolderBrowserDialog folderBrowserDialog1;
+
+		private Label label6;
+
+		private ProgressBar progressBar2;
+
+		private Label label7;
+
+		private Label label1;
+
+		private DataGridView dataGridView2;
+
+		private GroupBox groupBox1;
+
+		private PictureBox pictureBox1;
+
+		private PictureBox pictureBox2;
+
+		private Button btnActivate;
+
+		private ComboBox comboSortUnsortedBy;
+
+		private ComboBox comboSortDuplicate;
+
+		private Label label3;
+
+		private Label label2;
+
+		private Button btnConvert;
+
+		private Label label8;
+
+		private PictureBox pictureBox3;
+
+		private Button btnAssignName;
+
+		public frmMainControl()
+		{
+			InitializeComponent();
+			base.FormClosing += frmMainControl_FormClosing;
+		}
+
+		private void AnimateText()
+		{
+			Graphics graphics = CreateGraphics();
+			// Half the form width minus half the title width is the space left of a centered
+			// title.
+			float num = (float)(base.Width / 2);
+			float num2 = 0f;
+			num2 += graphics.MeasureString(base.Text.Trim(), Font).Width / 2f;
+			float num3 = num - num2;
+			double width = graphics.MeasureString(Strings.GetString(1), Font).Width;
+			string text = Strings.GetString(1);
+			// Copies of the padding string are added while their total width stays below that
+			// space, which pushes the title toward the center.
+			for (double num4 = 0.0; num4 + width < (double)num3; num4 += width)
+			{
+				text += Strings.GetString(1);
+			}
+			base.Text = text + base.Text.Trim();
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing && components != null)
+			{
+				components.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
+		private void frmMainControl_Load(object sender, EventArgs e)
+		{
+			bool flag = frmMainControl_Load1();
+			LoadSettings();
+		}
+
+		private bool frmMainControl_Load1()
+		{
+			if (blDemo)
+			{
+				btnActivate.Visible = false;
+			}
+			else
+			{
+				btnActivate.Visible = true;
+				pictureBox1.Enabled = false;
+			}
+			// Sorting starts at mode 0, and its combo box is disabled, so that mode stays in force
+			// unless something else enables it.
+			iSortUnsortedBy = 0;
+			comboSortUnsortedBy.SelectedIndex = 0;
+			comboSortDuplicate.SelectedIndex = 0;
+			iSortDuplicateBy = 0;
+			comboSortUnsortedBy.Enabled = false;
+			txtSelectedFilePath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
+			saveFileDialog1.InitialDirectory = txtSelectedFilePath.Text;
+			OutLookFormat = Strings.GetString(4);
+			// The default output name carries a timestamp, so repeated runs do not propose the
+			// same file.
+			string text = DateTime.Now.ToString(Strings.GetString(17));
+			string text2 = Strings.GetString(50) + text;
+			saveFileDialog1.FileName = text2;
+			txtSelectedFilePath.Text = txtSelectedFilePath.Text + Strings.GetString(63) + text2 + Strings.GetString(66);
+			// Each removal shifts the later items down, so removing index 5 six times drops items
+			// 5 to 10 and keeps only the first five choices. The list needs at least eleven items.
+			if (!blProfessionalEd)
+			{
+				comboSortDuplicate.Items.RemoveAt(5);
+				comboSortDuplicate.Items.RemoveAt(5);
+				comboSortDuplicate.Items.RemoveAt(5);
+				comboSortDuplicate.Items.RemoveAt(5);
+				comboSortDuplicate.Items.RemoveAt(5);
+				comboSortDuplicate.Items.RemoveAt(5);
+			}
+			return true;
+		}
+
+		private string CreateMessageTextFile(Aspose.Email.MailMessage maDecodeMsg, int iCounter, string strSrcFileName)
+		{
+			string strFolderNameOut = string.Empty;
+			string strFileName = string.Empty;
+			string strFrmAddr = string.Empty;
+			string strDateDay = string.Empty;
+			string strDateMonth = string.Empty;
+			string strDateYear = string.Empty;
+			string strDateHour = string.Empty;
+			string strDateMinute = string.Empty;
+			string strDateSecond = string.Empty;
+			try
+			{
+				// A null Subject throws here and is swallowed, so the subject part stays empty.
+				// The same holds for From and Date below.
+				if (maDecodeMsg.Subject.ToString().Length > 0)
+				{
+					strFileName = maDecodeMsg.Subject.ToString();
+					strFileName = strFileName.Trim();
+					// These characters are not allowed in Windows file names.
+					strFileName = strFileName.Replace(':', '_');
+					strFileName = strFileName.Replace('*', '_');
+					strFileName = strFileName.Replace('?', '_');
+					strFileName = strFileName.Replace('>', '_');
+					strFileName = strFileName.Replace('<', '_');
+					strFileName = strFileName.Replace('|', '_');
+					strFileName = strFileName.Replace('"', '_');
+					strFileName = strFileName.Replace('\\', '_');
+					strFileName = strFileName.Replace('/', '_');
+					strFileName = strFileName.Replace('\t', '_');
+					strFileName = strFileName.Replace('\n', '_');
+				}
+			}
+			catch
+			{
+			}
+			try
+			{
+				if (maDecodeMsg.From.ToString().Length > 0)
+				{
+					strFrmAddr = maDecodeMsg.From.ToString();
+					strFrmAddr = strFrmAddr.Trim();
+					strFrmAddr = strFrmAddr.Replace(':', '_');
+					strFrmAddr = strFrmAddr.Replace('*', '_');
+					strFrmAddr = strFrmAddr.Replace('?', '_');
+					strFrmAddr = strFrmAddr.Replace('>', '_');
+					strFrmAddr = strFrmAddr.Replace('<', '_');
+					strFrmAddr = strFrmAddr.Replace('|', '_');
+					strFrmAddr = strFrmAddr.Replace('"', '_');
+					strFrmAddr = strFrmAddr.Replace('\\', '_');
+					strFrmAddr = strFrmAddr.Replace('/', '_');
+					strFrmAddr = strFrmAddr.Replace('\t', '_');
+					strFrmAddr = strFrmAddr.Replace('\n', '_');
+				}
+			}
+			catch
+			{
+			}
+			try
+			{
+				// If reading Date fails partway, the parts read so far are kept and the rest stay
+				// empty.
+				strDateDay = maDecodeMsg.Date.Day.ToString();
+				strDateMonth = maDecodeMsg.Date.Month.ToString();
+				strDateYear = maDecodeMsg.Date.Year.ToString();
+				strDateHour = maDecodeMsg.Date.Hour.ToString();
+				strDateMinute = maDecodeMsg.Date.Minute.ToString();
+				strDateSecond = maDecodeMsg.Date.Second.ToString();
+			}
+			catch
+			{
+			}
+			// iSortUnsortedBy picks the naming scheme, from 0 to 10. Any other value returns an
+			// empty name.
+			if (iSortUnsortedBy == 0)
+			{
+				string value = string.Empty;
+				// Mode 0 uses the source file name without its extension, so "C:\a\box.mbox" gives
+				// "box". A path with no backslash gives an empty name.
+				int num = strSrcFileName.LastIndexOf('\\');
+				if (num != -1)
+				{
+					value = strSrcFileName.Substring(num + 1);
+					num = value.ToString().LastIndexOf('.');
+					if (num != -1)
+					{
+						value = value.ToString().Substring(0, num);
+					}
+				}
+				strFolderNameOut = value;
+			}
+			else if (iSortUnsortedBy == 1)
+			{
+				strFolderNameOut = strFileName + Strings.GetString(75) + strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear;
+			}
+			else if (iSortUnsortedBy == 2)
+			{
+				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strFileName + Strings.GetString(75) + strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay;
+			}
+			else if (iSortUnsortedBy == 3)
+			{
+				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strFileName + Strings.GetString(75) + strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear;
+			}
+			else if (iSortUnsortedBy == 4)
+			{
+				strFolderNameOut = strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+			}
+			else if (iSortUnsortedBy == 5)
+			{
+				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(1) + strDateHour + Strings.GetString(75) + strDateMinute + Strings.GetString(75) + strDateSecond + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+			}
+			else if (iSortUnsortedBy == 6)
+			{
+				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateHour + strDateMinute;
+			}
+			else if (iSortUnsortedBy == 7)
+			{
+				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateHour + strDateMinute;
+			}
+			else if (iSortUnsortedBy == 8)
+			{
+				strFolderNameOut = strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateYear + Strings.GetString(75) + strFileName + Strings.GetString(75) + strFrmAddr;
+			}
+			else if (iSortUnsortedBy == 9)
+			{
+				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+			}
+			else if (iSortUnsortedBy == 10)
+			{
+				// Mode 10 ignores the message content and uses only the counter passed in.
+				strFolderNameOut = iCounter.ToString();
+			}
+			return strFolderNameOut;
+		}
+
+		private void CreatePSTFile()
+		{
+			try
+			{
+				PersonalStorage personalStorage = PersonalStorage.Create(txtSelectedFilePath.Text.Trim(), FileFormatVersion.Unicode);
+				personalStorage.Store.ChangeDisplayName(saveFileDialog1.FileName);
+				int length = strSourceDirectory.Length;
+				for (int i = 0; i < srcMboxFiles.Count; i++)
+				{
+					if (IsBreakMe)
+					{
+						break;
+					}
+					// The demo limit is checked once per source file, so it takes effect before
+					// the next file starts.
+					if (blDemo && iCounter >= 5)
+					{
+						break;
+					}
+					FolderInfo folderInfo = null;
+					string value = string.Empty;
+					int num = strSourceDirectory.ToString().LastIndexOf('\\');
+					if (num != -1)
+					{
+						value = strSourceDirectory.ToString().Substring(num + 1);
+						try
+						{
+							// The root folder is named after the last segment of the source
+							// directory. If it cannot be created, messages go into the existing
+							// Inbox instead.
+							folderInfo = personalStorage.CreatePredefinedFolder(value, StandardIpmFolder.Inbox);
+						}
+						catch
+						{
+							folderInfo = personalStorage.GetPredefinedFolder(StandardIpmFolder.Inbox);
+						}
+					}
+					else
+					{
+						folderInfo = personalStorage.CreatePredefinedFolder(Strings.GetString(81), StandardIpmFolder.Inbox);
+					}
+					// Each source path must start with strSourceDirectory plus one separator,
+					// which is cut off here; for example "C:\Mail" and
+					// "C:\Mail\Work\2020\box.mbox" leave "Work\2020\box.mbox".
+					string str = srcMboxFiles[i].ToString().Substring(length + 1);
+					num = strSourceDirectory.ToString().LastIndexOf('\\');
+					if (num != -1)
+					{
+						if (srcMboxFiles[i].ToString().LastIndexOf('\\') != -1)
+						{
+							string value2 = srcMboxFiles[i].ToString().Substring(srcMboxFiles[i].ToString().LastIndexOf('\\') + 1);
+							strCurrentMboxFileName = value2;
+						}
+						// Each directory segment becomes a nested subfolder, so
+						// "Work\2020\box.mbox" yields Work, then 2020, and the loop stops at the
+						// file name.
+						while ((num = str.IndexOf('\\')) != -1)
+						{
+							string text = str.Substring(0, num);
+							FolderInfo subFolder = folderInfo.GetSubFolder(text);
+							// An existing subfolder is reused, so several files from one directory
+							// land in one folder instead of in duplicates.
+							folderInfo = ((subFolder == null) ? folderInfo.AddSubFolder(text, Strings.GetString(98)) : subFolder);
+							str = str.Remove(0, num + 1);
+						}
+					}
+					ReadFolderStructure(i, 0, folderInfo, "", srcMboxFiles[i].ToString(), "");
+				}
+				// The storage is closed before the result is reported and its folder is opened.
+				personalStorage.Dispose();
+				string text2 = (IsBreakMe ? Strings.GetString(129) : Strings.GetString(168));
+				text2 += Strings.GetString(237);
+				text2 += txtSelectedFilePath.Text.Trim();
+				string text3 = string.Empty;
+				// This keeps the directory part with its trailing backslash; for example
+				// "C:\Out\x.pst" gives "C:\Out\". With no backslash it stays empty and no folder
+				// is opened.
+				int num2 = txtSelectedFilePath.Text.LastIndexOf('\\');
+				if (num2 != -1)
+				{
+					text3 = txtSelectedFilePath.Text.Substring(0);
+					text3 = text3.Remove(num2 + 1);
+				}
+				StopPictureMoving();
+				DialogResult num3 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
+				if (blDemo)
+				{
+					text2 = Strings.GetString(304);
+					DialogResult num4 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
+				}
+				if (Directory.Exists(text3))
+				{
+					Process.Start(Strings.GetString(528), text3);
+				}
+				// A failure to open the output location is ignored, because the conversion itself
+				// has already finished.
+				try
+				{
+					Process process = Process.Start(GetFileParentPath(txtSelectedFilePath.Text.Trim()));
+				}
+				catch
+				{
+				}
+			}
+			catch (Exception ex)
+			{
+				// Any failure during conversion only shows its message and stops the animation.
+				DialogResult num5 = MessageBox.Show(ex.Message);
+				StopPictureMoving();
+			}
+		}
+	}
+}
