@@ -10,7 +10,7 @@ using Aspose.Email.Storage.Mbox;
 using Aspose.Email.Storage.Pst;
 using iTextSharp.text.pdf;
 using NReco.PdfGenerator;
-using SautinSoft.UseOffice;
+using static SautinSoft.UseOffice;
 
 namespace QuadeRio
 {
@@ -174,7 +174,7 @@ namespace QuadeRio
                                     }
                                     else if (iSavingType == 1)
                                     {
-                                        string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
+                                        string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".msg";
                                         if (File.Exists(outputPath))
                                         {
@@ -197,7 +197,7 @@ namespace QuadeRio
                                     {
                                         if (iSaveOption == 8)
                                         {
-                                            string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
+                                            string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
                                             string outputPath = folderPath + "\\" + fileName + ".mhtml";
                                             if (File.Exists(outputPath))
                                             {
@@ -223,7 +223,7 @@ namespace QuadeRio
                                             try
                                             {
                                                 MailMessage htmlMessage = MailMessage.Load(msgPath);
-                                                string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
+                                                string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
                                                 string htmlPath = folderPath + "\\" + fileName + ".html";
                                                 if (File.Exists(htmlPath))
                                                 {
@@ -348,7 +348,7 @@ namespace QuadeRio
                                     }
                                     else if (iSavingType == 2)
                                     {
-                                        string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
+                                        string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".eml";
                                         if (File.Exists(outputPath))
                                         {
@@ -486,7 +486,7 @@ namespace QuadeRio
                                             header += Encoding.UTF8.GetString(bodyBytes);
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
                                             string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                             if (File.Exists(pdfPath))
                                             {
@@ -700,7 +700,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
                                             string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                             if (File.Exists(pdfPath))
                                             {
@@ -853,7 +853,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
                                             string tifPath = folderPath + "\\" + fileName + ".tif";
                                             if (File.Exists(tifPath))
                                             {
@@ -870,7 +870,7 @@ namespace QuadeRio
                                                 File.Delete(tifPath);
                                             else
                                                 tifPath = folderPath + "\\" + iProcessedCount.ToString() + ".tif";
-                                            officeConverter.ConvertFile(htmlPath, tifPath, eDirection.TIF);
+                                            useOffice1.ConvertFile(htmlPath, tifPath, eDirection.TIF);
                                             if (File.Exists(htmlPath))
                                                 File.Delete(htmlPath);
                                         }
@@ -1004,7 +1004,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
                                             string docPath = folderPath + "\\" + fileName + ".doc";
                                             if (File.Exists(docPath))
                                             {
@@ -1021,7 +1021,7 @@ namespace QuadeRio
                                                 File.Delete(docPath);
                                             else
                                                 docPath = folderPath + "\\" + iProcessedCount.ToString() + ".doc";
-                                            officeConverter.ConvertFile(htmlPath, docPath, eDirection.DOC);
+                                            useOffice1.ConvertFile(htmlPath, docPath, eDirection.DOC);
                                             if (File.Exists(htmlPath))
                                                 File.Delete(htmlPath);
                                         }
@@ -1038,6 +1038,7 @@ namespace QuadeRio
                             {
                                 ShowProgress(iProcessedCount + 1);
                                 ++iProcessedCount;
+                                num = iProcessedCount;
                                 Appointment vcalendar = Appointment.Load(itemPath);
                                 MailMessage oMessage = new MailMessage();
                                 try
@@ -1081,7 +1082,7 @@ namespace QuadeRio
                                 }
                                 else if (iSavingType == 1)
                                 {
-                                    string fileName = GetFileNameFromMessage(message, num, strTreePath);
+                                    string fileName = CreateMessageTextFile(message, num, strTreePath);
                                     string outputPath = folderPath + "\\" + fileName + ".msg";
                                     if (File.Exists(outputPath))
                                     {
@@ -1104,7 +1105,7 @@ namespace QuadeRio
                                 {
                                     if (iSaveOption == 8)
                                     {
-                                        string fileName = GetFileNameFromMessage(message, num, strTreePath);
+                                        string fileName = CreateMessageTextFile(message, num, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".mhtml";
                                         if (File.Exists(outputPath))
                                         {
@@ -1130,7 +1131,7 @@ namespace QuadeRio
                                         try
                                         {
                                             MailMessage htmlMessage = MailMessage.Load(msgPath);
-                                            string fileName = GetFileNameFromMessage(message, num, strTreePath);
+                                            string fileName = CreateMessageTextFile(message, num, strTreePath);
                                             string htmlPath = folderPath + "\\" + fileName + ".html";
                                             if (File.Exists(htmlPath))
                                             {
@@ -1255,7 +1256,7 @@ namespace QuadeRio
                                 }
                                 else if (iSavingType == 2)
                                 {
-                                    string fileName = GetFileNameFromMessage(message, num, strTreePath);
+                                    string fileName = CreateMessageTextFile(message, num, strTreePath);
                                     string outputPath = folderPath + "\\" + fileName + ".eml";
                                     if (File.Exists(outputPath))
                                     {
@@ -1386,7 +1387,7 @@ namespace QuadeRio
                                         header += Encoding.UTF8.GetString(bodyBytes);
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
+                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
                                         string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                         if (File.Exists(pdfPath))
                                         {
@@ -1600,7 +1601,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
+                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
                                         string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                         if (File.Exists(pdfPath))
                                         {
@@ -1753,7 +1754,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
+                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
                                         string tifPath = folderPath + "\\" + fileName + ".tif";
                                         if (File.Exists(tifPath))
                                         {
@@ -1770,7 +1771,7 @@ namespace QuadeRio
                                             File.Delete(tifPath);
                                         else
                                             tifPath = folderPath + "\\" + num.ToString() + ".tif";
-                                        officeConverter.ConvertFile(htmlPath, tifPath, eDirection.TIF);
+                                        useOffice1.ConvertFile(htmlPath, tifPath, eDirection.TIF);
                                         if (File.Exists(htmlPath))
                                             File.Delete(htmlPath);
                                     }
@@ -1904,7 +1905,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
+                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
                                         string docPath = folderPath + "\\" + fileName + ".doc";
                                         if (File.Exists(docPath))
                                         {
@@ -1921,7 +1922,7 @@ namespace QuadeRio
                                             File.Delete(docPath);
                                         else
                                             docPath = folderPath + "\\" + num.ToString() + ".doc";
-                                        officeConverter.ConvertFile(htmlPath, docPath, eDirection.DOC);
+                                        useOffice1.ConvertFile(htmlPath, docPath, eDirection.DOC);
                                         if (File.Exists(htmlPath))
                                             File.Delete(htmlPath);
                                     }

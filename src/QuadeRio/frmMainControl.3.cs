@@ -6,7 +6,6 @@ using System.Security.Principal;
 using Microsoft.Win32;
 using Aspose.Email.Storage.Mbox;
 using Aspose.Email.Storage.Pst;
-using Aspose.Email.Mail;
 using SautinSoft;
 using ICSWIZARD;
 
@@ -17,7 +16,7 @@ namespace QuadeRio
 		/// <summary>
 		/// Converts every file in srcMboxFiles to PDF under the destination, mirroring the source
 		/// folder tree. It then saves settings, reports the result, opens the destination and
-		/// starts the page returned by writehtml. Any exception ends the batch with only the error
+		/// starts the page returned by GetFileParentPath. Any exception ends the batch with only the error
 		/// text shown, and files already written remain.
 		/// </summary>
 		private void MboxToPDF()
@@ -30,14 +29,13 @@ namespace QuadeRio
 				{
 					// Cancellation is checked only between files; a file in progress always runs
 					// to completion.
-					if (this.blCancelProcess )
+					if (this.IsBreakMe )
 						break;
 					// The trial cap is checked before each file, so a file already started is
-					// finished. This loop never increments iCounterDemo, so the cap only takes
-					// effect if the counter advances during conversion.
+					// finished. ReadFolderStructure advances iProcessedCount once per item.
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -51,7 +49,7 @@ namespace QuadeRio
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
 						// Holds the file name with its extension. When the path has no backslash,
 						// it keeps the value from the previous file.
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -74,7 +72,7 @@ namespace QuadeRio
                         				
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -84,7 +82,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 					// Assumes every listed file path starts with strSourceDirectory followed by a
@@ -133,12 +131,12 @@ namespace QuadeRio
 				// The summary is shown after both a cancel and a normal finish; only the leading
 				// text differs.
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				// Settings are saved before the dialog, so they persist even if the later steps
 				// fail.
 				SaveSettingsToReg();
@@ -151,11 +149,11 @@ namespace QuadeRio
 				// The folder is opened only if it exists, which it may not if nothing was written.
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
-				// Failure to start the page from writehtml is ignored, so the user sees no error
+				// Failure to start the page from GetFileParentPath is ignored, so the user sees no error
 				// after the summary.
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
                 }
                 catch { }
 			}
@@ -178,11 +176,11 @@ namespace QuadeRio
 				int cnt = 0;
 				while(cnt < this.srcMboxFiles.Count)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -194,7 +192,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[cnt].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -214,7 +212,7 @@ namespace QuadeRio
 					
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -224,7 +222,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 
@@ -257,12 +255,12 @@ namespace QuadeRio
 				}
 
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -274,7 +272,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
                 }
                 catch { }
 			}
@@ -286,7 +284,7 @@ namespace QuadeRio
 		}
 
         /// <summary>
-        /// Same steps as MboxToPDF, followed by a single release of msw after all files.
+        /// Same steps as MboxToPDF, followed by a single release of mboxWriter after all files.
         /// </summary>
         private void MboxToRTF()
 		{
@@ -295,11 +293,11 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -311,7 +309,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -330,7 +328,7 @@ namespace QuadeRio
 					
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
@@ -340,7 +338,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 
@@ -369,22 +367,22 @@ namespace QuadeRio
 					ReadFolderStructure(i,4,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
 				}
 
-				// msw is released once for the whole run, not per file, and set to null so later
+				// mboxWriter is released once for the whole run, not per file, and set to null so later
 				// null checks see it as gone. This runs after a cancel or a trial-limit break as
 				// well.
-				if (msw != null)
+				if (mboxWriter != null)
 				{
-					this.msw.Dispose();
-					this.msw = null;
+					this.mboxWriter.Dispose();
+					this.mboxWriter = null;
 				}
 
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -396,7 +394,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
                 }
                 catch { }
             }
@@ -420,18 +418,18 @@ namespace QuadeRio
 				try
 				{
 					//Init UseOffice.Net component:
-					this.ap = new UseOffice();
+					this.useOffice1 = new UseOffice();
 
 					// Exceptions while creating the component or setting Serial are ignored, and
 					// processing continues.
-					this.ap.Serial = GlobalClass.LOADSTRING(1482);
+					this.useOffice1.Serial = GlobalClass.LOADSTRING(1482);
 				}
 				catch{}
 
 				int nRes;	
 				try
 				{
-					nRes = this.ap.InitWord();
+					nRes = this.useOffice1.InitWord();
 					// A result of 4 shows a message and leaves before any file is touched, so no
 					// summary is shown and no settings are saved.
 					if (nRes == 4)
@@ -446,11 +444,11 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -462,7 +460,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -481,7 +479,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -491,7 +489,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 
@@ -524,17 +522,17 @@ namespace QuadeRio
 					// Word is closed after a normal finish, a cancel or a trial-limit break, and
 					// before the summary dialog. Errors on close are ignored so the summary still
 					// appears.
-					this.ap.CloseWord();
+					this.useOffice1.CloseWord();
 				}
 				catch{}
 
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -546,7 +544,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
 				}
 				catch{}
 			}
@@ -569,9 +567,9 @@ namespace QuadeRio
 				try
 				{
 					//Init UseOffice.Net component:
-					this.ap = new UseOffice();
+					this.useOffice1 = new UseOffice();
 
-					this.ap.Serial = GlobalClass.LOADSTRING(1482);
+					this.useOffice1.Serial = GlobalClass.LOADSTRING(1482);
 				}
 				catch{}
 
@@ -579,7 +577,7 @@ namespace QuadeRio
 				try
 				{
 					// A result of 4 stops the run before any file is processed.
-					nRes = this.ap.InitWord();
+					nRes = this.useOffice1.InitWord();
 					if (nRes == 4)
 					{
 						string errMsg = GlobalClass.LOADSTRING(1505);
@@ -593,11 +591,11 @@ namespace QuadeRio
 				int i = 0;
 				while (i < this.srcMboxFiles.Count)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -609,7 +607,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -629,7 +627,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -639,7 +637,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
@@ -671,17 +669,17 @@ namespace QuadeRio
 				{
 					// Word is closed once, after all files, whether the loop finished, was
 					// cancelled or hit the trial limit.
-					this.ap.CloseWord();
+					this.useOffice1.CloseWord();
 				}
 				catch{}
 
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -693,7 +691,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
 				}
 				catch{}
 			}
@@ -713,11 +711,11 @@ namespace QuadeRio
 				int i = 0;
 				while (i < this.srcMboxFiles.Count)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -729,7 +727,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -749,7 +747,7 @@ namespace QuadeRio
                         
                         try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -759,7 +757,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
@@ -790,12 +788,12 @@ namespace QuadeRio
 				}
 	
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -807,7 +805,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
 				}
 				catch{}
 			}
@@ -826,11 +824,11 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.blCancelProcess)
+					if (this.IsBreakMe)
 						break;
 					if (this.blDemo)
 					{
-						if (this.iCounterDemo >= 5)
+						if (this.iProcessedCount >= 5)
 							break;
 					}
 					
@@ -842,7 +840,7 @@ namespace QuadeRio
 					if (n != -1)
 					{
 						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strEmailSubject = mboxFileName;
+						this.strCurrentMboxFileName = mboxFileName;
 						n = mboxFileName.ToString().LastIndexOf('.');
 						if (n != -1)
 							mboxFileName = mboxFileName.ToString().Substring(0,n);
@@ -862,7 +860,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
@@ -872,7 +870,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outhtmlFileName = this.txtOutputStorePath.Text;
 					}
 				
 
@@ -902,12 +900,12 @@ namespace QuadeRio
 				}
 
 				string msg;
-				if (this.blCancelProcess)
+				if (this.IsBreakMe)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
-                string outDir = this.txtDestinationDir.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
+                string outDir = this.txtOutputStorePath.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -919,7 +917,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.writehtml(this.txtDestinationDir.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
 				}
 				catch{}
 			}

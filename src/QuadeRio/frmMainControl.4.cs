@@ -26,15 +26,15 @@ namespace QuadeRio
 				string strDestination, t, strFolder, sFolder;
 				while (i<srcMboxFiles.Count)
 				{
-					if (blAbort) break; 
+					if (IsBreakMe) break; 
 					// The trial limit is checked only between files, before the next one starts.
-					if (blDemo && iOutCount>=5) break; 
+					if (blDemo && iProcessedCount>=5) break; 
 					a = string.Empty;  
 					iPos = srcMboxFiles[i].ToString().LastIndexOf("\\"); 			
 					if (iPos!=-1)
 					{
 						a = srcMboxFiles[i].ToString().Substring(iPos+1); 
-						strCurFile = a; 	
+						strCurrentMboxFileName = a; 	
 						iPos = a.ToString().LastIndexOf(".");
 						if (iPos!=-1) a = a.ToString().Substring(0,iPos);   
 					}
@@ -50,7 +50,7 @@ namespace QuadeRio
 						strDestination = strFolder; 
 						try
 						{
-							strDestination = txtDestinationFolder.Text + "\\" + strDestination; 
+							strDestination = txtOutputStorePath.Text + "\\" + strDestination; 
 							if (!(Directory.Exists(strDestination)))
 							{
 								DirectoryInfo di=Directory.CreateDirectory(strDestination);
@@ -61,7 +61,7 @@ namespace QuadeRio
 						}
 					}
 					else
-						strDestination = txtDestinationFolder.Text;  
+						strDestination = txtOutputStorePath.Text;  
 					// Path relative to the source directory; "C:\Mail\A\B\x.mbox" gives
 					// "A\B\x.mbox". Assumes every listed file sits below strSourceDirectory.
 					sFolder = srcMboxFiles[i].ToString().Substring(n+1); 
@@ -86,11 +86,11 @@ namespace QuadeRio
 					i++;
 				}
 				string msgString;
-				if (blAbort) msgString = "The process has been interruped. "; 
+				if (IsBreakMe) msgString = "The process has been interruped. "; 
 				else msgString = "The process has been completed. "; 
-				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtDestinationFolder.Text.Trim(); 
-				string strTarget = txtDestinationFolder.Text; 				
-				EndOfTimer(); 
+				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtOutputStorePath.Text.Trim(); 
+				string strTarget = txtOutputStorePath.Text; 				
+				StopPictureMoving(); 
 				DialogResult dlgz = TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
 				if (blDemo)
 				{
@@ -103,7 +103,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					System.Diagnostics.Process.Start(StrReplaceParamathens(txtDestinationFolder.Text.Trim())); 
+					System.Diagnostics.Process.Start(GetFileParentPath(txtOutputStorePath.Text.Trim())); 
 				}
 				catch 
 				{

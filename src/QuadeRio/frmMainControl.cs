@@ -11,13 +11,15 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using Microsoft.Win32;
 using Aspose.Email.Storage.Pst;
+using ICSWIZARD;
 
 namespace QuadeRio
 {
 	public partial class frmMainControl : Form
 	{
-		private int iCounter = 0;
+		private int iProcessedCount = 0;
 
 		private Aspose.Email.Storage.Mbox.MboxrdStorageWriter mboxWriter;
 
@@ -136,13 +138,13 @@ namespace QuadeRio
 			float num2 = 0f;
 			num2 += graphics.MeasureString(base.Text.Trim(), Font).Width / 2f;
 			float num3 = num - num2;
-			double width = graphics.MeasureString(Strings.GetString(1), Font).Width;
-			string text = Strings.GetString(1);
+			double width = graphics.MeasureString(GlobalClass.LOADSTRING(1), Font).Width;
+			string text = GlobalClass.LOADSTRING(1);
 			// Copies of the padding string are added while their total width stays below that
 			// space, which pushes the title toward the center.
 			for (double num4 = 0.0; num4 + width < (double)num3; num4 += width)
 			{
-				text += Strings.GetString(1);
+				text += GlobalClass.LOADSTRING(1);
 			}
 			base.Text = text + base.Text.Trim();
 		}
@@ -160,6 +162,7 @@ namespace QuadeRio
 		{
 			bool flag = frmMainControl_Load1();
 			LoadSettings();
+			AnimateText();
 		}
 
 		private bool frmMainControl_Load1()
@@ -182,13 +185,13 @@ namespace QuadeRio
 			comboSortUnsortedBy.Enabled = false;
 			txtSelectedFilePath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 			saveFileDialog1.InitialDirectory = txtSelectedFilePath.Text;
-			OutLookFormat = Strings.GetString(4);
+			OutLookFormat = GlobalClass.LOADSTRING(4);
 			// The default output name carries a timestamp, so repeated runs do not propose the
 			// same file.
-			string text = DateTime.Now.ToString(Strings.GetString(17));
-			string text2 = Strings.GetString(50) + text;
+			string text = DateTime.Now.ToString(GlobalClass.LOADSTRING(17));
+			string text2 = GlobalClass.LOADSTRING(50) + text;
 			saveFileDialog1.FileName = text2;
-			txtSelectedFilePath.Text = txtSelectedFilePath.Text + Strings.GetString(63) + text2 + Strings.GetString(66);
+			txtSelectedFilePath.Text = txtSelectedFilePath.Text + GlobalClass.LOADSTRING(63) + text2 + GlobalClass.LOADSTRING(66);
 			// Each removal shifts the later items down, so removing index 5 six times drops items
 			// 5 to 10 and keeps only the first five choices. The list needs at least eleven items.
 			if (!blProfessionalEd)
@@ -296,39 +299,39 @@ namespace QuadeRio
 			}
 			else if (iSortUnsortedBy == 1)
 			{
-				strFolderNameOut = strFileName + Strings.GetString(75) + strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear;
+				strFolderNameOut = strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
 			else if (iSortUnsortedBy == 2)
 			{
-				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strFileName + Strings.GetString(75) + strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay;
+				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay;
 			}
 			else if (iSortUnsortedBy == 3)
 			{
-				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strFileName + Strings.GetString(75) + strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear;
+				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
 			else if (iSortUnsortedBy == 4)
 			{
-				strFolderNameOut = strDateDay + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateYear + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+				strFolderNameOut = strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iSortUnsortedBy == 5)
 			{
-				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(1) + strDateHour + Strings.GetString(75) + strDateMinute + Strings.GetString(75) + strDateSecond + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(1) + strDateHour + GlobalClass.LOADSTRING(75) + strDateMinute + GlobalClass.LOADSTRING(75) + strDateSecond + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iSortUnsortedBy == 6)
 			{
-				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateHour + strDateMinute;
+				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
 			else if (iSortUnsortedBy == 7)
 			{
-				strFolderNameOut = strFrmAddr + Strings.GetString(75) + strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateHour + strDateMinute;
+				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
 			else if (iSortUnsortedBy == 8)
 			{
-				strFolderNameOut = strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(78) + strDateYear + Strings.GetString(75) + strFileName + Strings.GetString(75) + strFrmAddr;
+				strFolderNameOut = strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strFrmAddr;
 			}
 			else if (iSortUnsortedBy == 9)
 			{
-				strFolderNameOut = strDateYear + Strings.GetString(78) + strDateMonth + Strings.GetString(78) + strDateDay + Strings.GetString(75) + strFrmAddr + Strings.GetString(75) + strFileName;
+				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iSortUnsortedBy == 10)
 			{
@@ -353,7 +356,7 @@ namespace QuadeRio
 					}
 					// The demo limit is checked once per source file, so it takes effect before
 					// the next file starts.
-					if (blDemo && iCounter >= 5)
+					if (blDemo && iProcessedCount >= 5)
 					{
 						break;
 					}
@@ -377,7 +380,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						folderInfo = personalStorage.CreatePredefinedFolder(Strings.GetString(81), StandardIpmFolder.Inbox);
+						folderInfo = personalStorage.CreatePredefinedFolder(GlobalClass.LOADSTRING(81), StandardIpmFolder.Inbox);
 					}
 					// Each source path must start with strSourceDirectory plus one separator,
 					// which is cut off here; for example "C:\Mail" and
@@ -400,7 +403,7 @@ namespace QuadeRio
 							FolderInfo subFolder = folderInfo.GetSubFolder(text);
 							// An existing subfolder is reused, so several files from one directory
 							// land in one folder instead of in duplicates.
-							folderInfo = ((subFolder == null) ? folderInfo.AddSubFolder(text, Strings.GetString(98)) : subFolder);
+							folderInfo = ((subFolder == null) ? folderInfo.AddSubFolder(text, GlobalClass.LOADSTRING(98)) : subFolder);
 							str = str.Remove(0, num + 1);
 						}
 					}
@@ -408,8 +411,8 @@ namespace QuadeRio
 				}
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
-				string text2 = (IsBreakMe ? Strings.GetString(129) : Strings.GetString(168));
-				text2 += Strings.GetString(237);
+				string text2 = (IsBreakMe ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
+				text2 += GlobalClass.LOADSTRING(237);
 				text2 += txtSelectedFilePath.Text.Trim();
 				string text3 = string.Empty;
 				// This keeps the directory part with its trailing backslash; for example
@@ -425,12 +428,12 @@ namespace QuadeRio
 				DialogResult num3 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
 				if (blDemo)
 				{
-					text2 = Strings.GetString(304);
+					text2 = GlobalClass.LOADSTRING(304);
 					DialogResult num4 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
 				}
 				if (Directory.Exists(text3))
 				{
-					Process.Start(Strings.GetString(528), text3);
+					Process.Start(GlobalClass.LOADSTRING(528), text3);
 				}
 				// A failure to open the output location is ignored, because the conversion itself
 				// has already finished.
@@ -447,6 +450,131 @@ namespace QuadeRio
 				// Any failure during conversion only shows its message and stops the animation.
 				DialogResult num5 = MessageBox.Show(ex.Message);
 				StopPictureMoving();
+			}
+		}
+
+		private int iSaveOption;
+
+		private void button5_Click(object sender, EventArgs e)
+		{
+			if (rdbFiles.Checked ? openFileDialog1.ShowDialog() == DialogResult.OK : folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+			{
+				ListSourceFiles(rdbFiles.Checked ? openFileDialog1.FileNames : new string[] { folderBrowserDialog1.SelectedPath });
+			}
+		}
+
+		// Picked files, or every calendar file below a picked folder, subfolders included.
+		private void ListSourceFiles(string[] picked)
+		{
+			string[] files = rdbFiles.Checked ? picked : Directory.GetFiles(picked[0], "*", SearchOption.AllDirectories);
+			Array.Sort(files);
+			strSourceDirectory = ToBackslashPath(rdbFiles.Checked ? Path.GetDirectoryName(picked[0]) : picked[0]);
+			srcMboxFiles.Clear();
+			dataGridView1.Rows.Clear();
+			foreach (string file in files)
+			{
+				string extension = Path.GetExtension(file).ToLower();
+				if (extension == ".ics" || extension == ".vcs")
+				{
+					srcMboxFiles.Add(ToBackslashPath(file));
+					dataGridView1.Rows.Add(ToBackslashPath(file));
+				}
+			}
+		}
+
+		// The code splits paths at backslashes, so paths are kept in that form.
+		private static string ToBackslashPath(string path)
+		{
+			return path.TrimEnd(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '\\');
+		}
+
+		private void btnAssignName_Click(object sender, EventArgs e)
+		{
+			if (comboSortDuplicate.SelectedIndex == 0)
+			{
+				if (saveFileDialog1.ShowDialog() == DialogResult.OK)
+				{
+					txtSelectedFilePath.Text = ToBackslashPath(saveFileDialog1.FileName);
+				}
+			}
+			else if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+			{
+				txtOutputStorePath.Text = ToBackslashPath(folderBrowserDialog1.SelectedPath);
+			}
+		}
+
+		private void btnConvert_Click(object sender, EventArgs e)
+		{
+			iSaveOption = comboSortDuplicate.SelectedIndex;
+			ThreadStart[] conversions = { CreatePSTFile, MboxToPDF, MboxToHTML, MboxToHTML, MboxToRTF, doXXX, MboxToXML, MboxToMSG, doXXX, MboxToDOC, MboxToDOCX };
+			ThreadStart conversion = conversions[iSaveOption];
+			button5.Enabled = btnAssignName.Enabled = btnConvert.Enabled = comboSortDuplicate.Enabled = false;
+			TextConversionThread = new Thread(() =>
+			{
+				conversion();
+				StopPictureMoving();
+			});
+			TextConversionThread.Start();
+		}
+
+		// Shows the count of converted items.
+		private void ShowProgress(int iCount)
+		{
+			Invoke(new MethodInvoker(() => label8.Text = iCount.ToString()));
+		}
+
+		// Ends what btnConvert started, so the window is idle again.
+		private void StopPictureMoving()
+		{
+			if (IsDisposed)
+			{
+				return;
+			}
+			BeginInvoke(new MethodInvoker(() =>
+			{
+				button5.Enabled = btnAssignName.Enabled = btnConvert.Enabled = comboSortDuplicate.Enabled = true;
+			}));
+		}
+
+		// A running conversion stops before its next file.
+		private void frmMainControl_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			IsBreakMe = true;
+		}
+
+		// The folder part of a path, without its last backslash.
+		private string GetFileParentPath(string strPath)
+		{
+			int num = strPath.LastIndexOf('\\');
+			return (num == -1) ? string.Empty : strPath.Substring(0, num);
+		}
+
+		private const string strSettingsKey = "Software\\QuadeRio";
+
+		private void LoadSettings()
+		{
+			RegistryKey key = Registry.CurrentUser.OpenSubKey(strSettingsKey);
+			if (key == null)
+			{
+				return;
+			}
+			using (key)
+			{
+				txtOutputStorePath.Text = key.GetValue("OutputFolder", txtOutputStorePath.Text).ToString();
+				int format = (int)key.GetValue("Format", 0);
+				if (format < comboSortDuplicate.Items.Count)
+				{
+					comboSortDuplicate.SelectedIndex = format;
+				}
+			}
+		}
+
+		private void SaveSettingsToReg()
+		{
+			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(strSettingsKey))
+			{
+				key.SetValue("OutputFolder", txtOutputStorePath.Text);
+				key.SetValue("Format", iSaveOption);
 			}
 		}
 	}
