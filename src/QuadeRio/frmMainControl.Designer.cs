@@ -38,11 +38,13 @@ namespace QuadeRio
 
 			label1.Text = "Calendar files (.ics, .vcs)";
 			label1.SetBounds(12, 12, 200, 20);
-			// A single radio button: each click switches between picking files and a folder.
-			rdbFiles.Text = "Pick files (else a folder)";
-			rdbFiles.AutoCheck = false;
-			rdbFiles.Click += (sender, e) => rdbFiles.Checked = !rdbFiles.Checked;
-			rdbFiles.SetBounds(220, 10, 200, 24);
+			rdbFiles.Text = "Files";
+			rdbFiles.SetBounds(220, 10, 80, 24);
+			// Its partner: a folder, subfolders included, is picked when rdbFiles is not checked.
+			RadioButton rdbFolder = new RadioButton();
+			rdbFolder.Text = "Folder";
+			rdbFolder.Checked = true;
+			rdbFolder.SetBounds(310, 10, 80, 24);
 			button5.Text = "Source...";
 			button5.SetBounds(520, 8, 108, 26);
 			button5.Click += button5_Click;
@@ -104,7 +106,7 @@ namespace QuadeRio
 			FormBorderStyle = FormBorderStyle.FixedSingle;
 			MaximizeBox = false;
 			StartPosition = FormStartPosition.CenterScreen;
-			Controls.AddRange(new Control[] { label1, rdbFiles, button5, dataGridView1, dataGridView2, groupBox1, label6, progressBar1, progressBar2, label7, label8, btnActivate, btnConvert });
+			Controls.AddRange(new Control[] { label1, rdbFiles, rdbFolder, button5, dataGridView1, dataGridView2, groupBox1, label6, progressBar1, progressBar2, label7, label8, btnActivate, btnConvert });
 			Load += frmMainControl_Load;
 		}
 	}

@@ -457,9 +457,13 @@ namespace QuadeRio
 
 		private void button5_Click(object sender, EventArgs e)
 		{
-			if (rdbFiles.Checked ? openFileDialog1.ShowDialog() == DialogResult.OK : folderBrowserDialog1.ShowDialog() == DialogResult.OK)
+			if (rdbFiles.Checked && openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
-				ListSourceFiles(rdbFiles.Checked ? openFileDialog1.FileNames : new string[] { folderBrowserDialog1.SelectedPath });
+				ListSourceFiles(openFileDialog1.FileNames);
+			}
+			else if (!rdbFiles.Checked && folderBrowserDialog1.ShowDialog() == DialogResult.OK && Directory.Exists(folderBrowserDialog1.SelectedPath))
+			{
+				ListSourceFiles(new string[] { folderBrowserDialog1.SelectedPath });
 			}
 		}
 
