@@ -350,7 +350,7 @@ namespace QuadeRio
                                     {
                                         string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".eml";
-                                        if (File.Exists(outputPath))
+                                        if (File.Exists(outputPath) || File.Exists(outputPath + ".txt"))
                                         {
                                             outputPath = folderPath + "\\" + fileName + "_" + iProcessedCount.ToString() + ".eml";
                                         }
@@ -1258,7 +1258,7 @@ namespace QuadeRio
                                 {
                                     string fileName = CreateMessageTextFile(message, num, strTreePath);
                                     string outputPath = folderPath + "\\" + fileName + ".eml";
-                                    if (File.Exists(outputPath))
+                                    if (File.Exists(outputPath) || File.Exists(outputPath + ".txt"))
                                     {
                                         outputPath = folderPath + "\\" + fileName + "_" + num.ToString() + ".eml";
                                     }
