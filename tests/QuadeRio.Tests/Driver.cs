@@ -110,7 +110,7 @@ namespace QuadeRio.Tests
 
         public string[] Outputs(string pattern = "*")
         {
-            return Directory.GetFiles(Output, pattern, SearchOption.AllDirectories).Select(p => p.Substring(Output.Length + 1)).OrderBy(p => p).ToArray();
+            return Directory.GetFiles(Output, pattern, SearchOption.AllDirectories).Select(p => p.Substring(Output.Length + 1)).OrderBy(p => p, StringComparer.Ordinal).ToArray();
         }
 
         public void Dispose()

@@ -70,13 +70,14 @@ namespace QuadeRio.Tests
         }
 
         [Theory]
-        [InlineData(2, "Mail/team.eml")]
-        [InlineData(3, "Mail/team.eml.txt")]
-        public void EmlCarriesTheCalendar(int format, string first)
+        [InlineData(2, ".eml")]
+        [InlineData(3, ".eml.txt")]
+        public void EmlCarriesTheCalendar(int format, string extension)
         {
             using (Driver driver = Convert(format))
             {
-                MimeMessage message = MimeMessage.Load(Path.Combine(driver.Output, first));
+                Assert.Equal(new[] { "Mail/team" + extension, "Mail/team_2" + extension }, driver.Outputs());
+                MimeMessage message = MimeMessage.Load(Path.Combine(driver.Output, "Mail", "team" + extension));
                 Assert.Equal("Team sync", message.Subject);
                 TextPart calendar = message.BodyParts.OfType<TextPart>().Single(p => p.ContentType.IsMimeType("text", "calendar"));
                 Assert.Contains("DTSTART:20260105T100000Z", calendar.Text);
