@@ -76,6 +76,8 @@ namespace QuadeRio.Tests
                 driver.Convert(1);
                 Assert.True(driver.Form.IsDisposed);
                 Assert.Equal(new[] { "Mail/a.msg" }, driver.Outputs());
+                // The summary tells of an interrupted run (id 129) instead of a completed one.
+                Assert.StartsWith("129237", driver.Boxes[0]);
             }
         }
 
