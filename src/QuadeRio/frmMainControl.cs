@@ -480,8 +480,9 @@ namespace QuadeRio
 				string extension = Path.GetExtension(file).ToLower();
 				if (extension == ".ics" || extension == ".vcs")
 				{
-					srcMboxFiles.Add(ToBackslashPath(file));
-					dataGridView1.Rows.Add(ToBackslashPath(file));
+					string path = ToBackslashPath(file);
+					srcMboxFiles.Add(path);
+					dataGridView1.Rows.Add(path);
 				}
 			}
 		}

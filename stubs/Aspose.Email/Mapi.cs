@@ -46,24 +46,11 @@ namespace Aspose.Email.Mapi
         }
     }
 
-    public class MapiRecipient
-    {
-        internal MapiRecipient(string displayName, string emailAddress)
-        {
-            DisplayName = displayName;
-            EmailAddress = emailAddress;
-        }
-
-        internal string DisplayName { get; }
-
-        internal string EmailAddress { get; }
-    }
-
-    public class MapiRecipientCollection : List<MapiRecipient>
+    public class MapiRecipientCollection : List<MailAddress>
     {
         public void Add(string displayName, string emailAddress, MapiRecipientType recipientType)
         {
-            Add(new MapiRecipient(displayName, emailAddress));
+            Add(new MailAddress(emailAddress, displayName));
         }
     }
 
@@ -162,8 +149,8 @@ namespace Aspose.Email.Mapi
             MailAddress organizer = appointment.Organizer ?? new MailAddress(string.Empty, string.Empty);
             using (MsgKit.Appointment msg = new MsgKit.Appointment(new MsgKit.Sender(organizer.Address, organizer.DisplayName), appointment.Summary ?? string.Empty))
             {
-                foreach (MapiRecipient recipient in Attendees.AppointmentRecipients)
-                    msg.Recipients.AddTo(recipient.EmailAddress, recipient.DisplayName);
+                foreach (MailAddress recipient in Attendees.AppointmentRecipients)
+                    msg.Recipients.AddTo(recipient.Address, recipient.DisplayName);
                 msg.Location = appointment.Location;
                 msg.MeetingStart = appointment.StartDate;
                 msg.MeetingEnd = appointment.EndDate;

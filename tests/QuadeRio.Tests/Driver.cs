@@ -108,9 +108,9 @@ namespace QuadeRio.Tests
             }
         }
 
-        public string[] Outputs(string pattern = "*")
+        public string[] Outputs()
         {
-            return Directory.GetFiles(Output, pattern, SearchOption.AllDirectories).Select(p => p.Substring(Output.Length + 1)).OrderBy(p => p, StringComparer.Ordinal).ToArray();
+            return Directory.GetFiles(Output, "*", SearchOption.AllDirectories).Select(p => p.Substring(Output.Length + 1)).OrderBy(p => p, StringComparer.Ordinal).ToArray();
         }
 
         public void Dispose()
