@@ -81,7 +81,7 @@ namespace QuadeRio
                             flag = false;
                             break;
                         }
-                        string item = treeText.Substring(itemStart, itemEnd - itemStart);
+                        string item = treeText.Substring(itemStart, itemEnd + "END:VCALENDAR".Length - itemStart);
                         treeText = treeText.Remove(0, itemEnd);
                         string itemPath = Path.GetTempPath() + "\\" + ".vcs";
                         if (File.Exists(itemPath))
