@@ -163,6 +163,9 @@ namespace QuadeRio
                                         break;
                                     ShowProgress(iProcessedCount + 1);
                                     ++iProcessedCount;
+                                    // An event that could not be made a calendar item is skipped.
+                                    if (calendarMapi == null)
+                                        continue;
                                     string tempMsgPath = Path.GetTempPath() + "\\HTML_Temp\\temp.msg";
                                     if (File.Exists(tempMsgPath))
                                         File.Delete(tempMsgPath);
@@ -1071,6 +1074,9 @@ namespace QuadeRio
                                 catch
                                 {
                                 }
+                                // An item that could not be made a calendar item is skipped.
+                                if (calendarMapi == null)
+                                    continue;
                                 string tempMsgPath = Path.GetTempPath() + "\\HTML_Temp\\temp.msg";
                                 if (File.Exists(tempMsgPath))
                                     File.Delete(tempMsgPath);
