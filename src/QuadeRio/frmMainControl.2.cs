@@ -1034,8 +1034,11 @@ namespace QuadeRio
                                     }
                                 }
                             }
-                            catch
+                            catch (Exception ex)
                             {
+                                // A failure after the window was closed is the run stopping.
+                                if (!IsBreakMe)
+                                    TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
                             }
                             if (itemEventCount == 0)
                             {
@@ -1940,12 +1943,16 @@ namespace QuadeRio
                         }
                     }
                 }
-                catch
+                catch (Exception ex)
                 {
+                    if (!IsBreakMe)
+                        TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                if (!IsBreakMe)
+                    TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
             }
         }
 

@@ -80,6 +80,22 @@ namespace QuadeRio.Tests
         }
 
         [Fact]
+        public void AnItemThatCannotBeReadIsReported()
+        {
+            using (Driver driver = new Driver())
+            {
+                // A start date in a form the calendar reader does not take, in a plain block and
+                // in an <ical> block.
+                driver.Write("a.ics", Driver.Event("Broken", "2026-01-05"));
+                driver.Write("b.ics", "BEGIN:VCALENDAR\r\n<ical>\r\nBEGIN:VEVENT\r\nSUMMARY:Broken\r\nDTSTART:2026-01-05\r\nEND:VEVENT\r\n</ical>\r\nEND:VCALENDAR\r\n");
+                driver.Pick();
+                driver.Convert(2);
+                Assert.Empty(driver.Outputs());
+                Assert.Equal(2, driver.Boxes.TakeWhile(box => !box.StartsWith("168237")).Count());
+            }
+        }
+
+        [Fact]
         public void FileWithoutCalendarGivesNothing()
         {
             using (Driver driver = new Driver())
