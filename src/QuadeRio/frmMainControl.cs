@@ -343,9 +343,10 @@ namespace QuadeRio
 
 		private void CreatePSTFile()
 		{
+			PersonalStorage personalStorage = null;
 			try
 			{
-				PersonalStorage personalStorage = PersonalStorage.Create(txtSelectedFilePath.Text.Trim(), FileFormatVersion.Unicode);
+				personalStorage = PersonalStorage.Create(txtSelectedFilePath.Text.Trim(), FileFormatVersion.Unicode);
 				personalStorage.Store.ChangeDisplayName(saveFileDialog1.FileName);
 				int length = strSourceDirectory.Length;
 				for (int i = 0; i < srcMboxFiles.Count; i++)
@@ -411,6 +412,7 @@ namespace QuadeRio
 				}
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
+				personalStorage = null;
 				string text2 = (IsBreakMe ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
 				text2 += GlobalClass.LOADSTRING(237);
 				text2 += txtSelectedFilePath.Text.Trim();
@@ -447,7 +449,12 @@ namespace QuadeRio
 			}
 			catch (Exception ex)
 			{
-				// Any failure during conversion only shows its message and stops the animation.
+				// Any failure during conversion closes a storage still open, shows its message and
+				// stops the animation.
+				if (personalStorage != null)
+				{
+					personalStorage.Dispose();
+				}
 				DialogResult num5 = MessageBox.Show(ex.Message);
 				StopPictureMoving();
 			}

@@ -49,6 +49,16 @@ namespace QuadeRio.Tests
                     }
                 }
             }
+
+            // A run that fails (nothing was picked) still closes the storage it opened.
+            using (Driver driver = new Driver())
+            {
+                string pst = Path.Combine(driver.Root, "failed.pst");
+                driver.Get<System.Windows.Forms.TextBox>("txtSelectedFilePath").Text = pst;
+                driver.Convert(0);
+                using (ZipArchive archive = ZipFile.OpenRead(pst))
+                    Assert.Empty(archive.Entries);
+            }
         }
 
         [Fact]
