@@ -400,6 +400,12 @@ namespace QuadeRio
             }
 			catch(Exception err)
 			{
+				// A failure releases mboxWriter too, so the mbox file is not left open.
+				if (mboxWriter != null)
+				{
+					this.mboxWriter.Dispose();
+					this.mboxWriter = null;
+				}
 				DialogResult result = MessageBox.Show(err.Message);
 			}
 		}		
@@ -550,7 +556,12 @@ namespace QuadeRio
 			}
 			catch(Exception err)
 			{
-				// Reaching here skips CloseWord, so Word stays open for this run.
+				// Word is closed after a failure too.
+				try
+				{
+					this.useOffice1.CloseWord();
+				}
+				catch{}
 				DialogResult result = MessageBox.Show(err.Message);
 			}
 		}
@@ -697,6 +708,11 @@ namespace QuadeRio
 			}
 			catch(Exception err)
 			{
+				try
+				{
+					this.useOffice1.CloseWord();
+				}
+				catch{}
 				MessageBox.Show(err.Message);
 			}
 		}

@@ -147,6 +147,7 @@ namespace QuadeRio
 				text += GlobalClass.LOADSTRING(1);
 			}
 			base.Text = text + base.Text.Trim();
+			graphics.Dispose();
 		}
 
 		protected override void Dispose(bool disposing)
