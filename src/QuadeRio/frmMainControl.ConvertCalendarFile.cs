@@ -177,7 +177,7 @@ namespace QuadeRio
                                     }
                                     else if (iSavingType == 1)
                                     {
-                                        string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
+                                        string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".msg";
                                         if (File.Exists(outputPath))
                                         {
@@ -200,7 +200,7 @@ namespace QuadeRio
                                     {
                                         if (iSaveOption == 8)
                                         {
-                                            string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
+                                            string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
                                             string outputPath = folderPath + "\\" + fileName + ".mhtml";
                                             if (File.Exists(outputPath))
                                             {
@@ -226,7 +226,7 @@ namespace QuadeRio
                                             try
                                             {
                                                 MailMessage htmlMessage = MailMessage.Load(msgPath);
-                                                string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
+                                                string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
                                                 string htmlPath = folderPath + "\\" + fileName + ".html";
                                                 if (File.Exists(htmlPath))
                                                 {
@@ -351,7 +351,7 @@ namespace QuadeRio
                                     }
                                     else if (iSavingType == 2)
                                     {
-                                        string fileName = CreateMessageTextFile(message, iProcessedCount, strTreePath);
+                                        string fileName = GetFileNameFromMessage(message, iProcessedCount, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".eml";
                                         if (File.Exists(outputPath) || File.Exists(outputPath + ".txt"))
                                         {
@@ -489,7 +489,7 @@ namespace QuadeRio
                                             header += Encoding.UTF8.GetString(bodyBytes);
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
                                             string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                             if (File.Exists(pdfPath))
                                             {
@@ -703,7 +703,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
                                             string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                             if (File.Exists(pdfPath))
                                             {
@@ -856,7 +856,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
                                             string tifPath = folderPath + "\\" + fileName + ".tif";
                                             if (File.Exists(tifPath))
                                             {
@@ -873,7 +873,7 @@ namespace QuadeRio
                                                 File.Delete(tifPath);
                                             else
                                                 tifPath = folderPath + "\\" + iProcessedCount.ToString() + ".tif";
-                                            useOffice1.ConvertFile(htmlPath, tifPath, eDirection.TIF);
+                                            officeConverter.ConvertFile(htmlPath, tifPath, eDirection.TIF);
                                             if (File.Exists(htmlPath))
                                                 File.Delete(htmlPath);
                                         }
@@ -1007,7 +1007,7 @@ namespace QuadeRio
                                             header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                             htmlMessage.HtmlBody = header;
                                             File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                            string fileName = CreateMessageTextFile(htmlMessage, iProcessedCount, strTreePath);
+                                            string fileName = GetFileNameFromMessage(htmlMessage, iProcessedCount, strTreePath);
                                             string docPath = folderPath + "\\" + fileName + ".doc";
                                             if (File.Exists(docPath))
                                             {
@@ -1024,7 +1024,7 @@ namespace QuadeRio
                                                 File.Delete(docPath);
                                             else
                                                 docPath = folderPath + "\\" + iProcessedCount.ToString() + ".doc";
-                                            useOffice1.ConvertFile(htmlPath, docPath, eDirection.DOC);
+                                            officeConverter.ConvertFile(htmlPath, docPath, eDirection.DOC);
                                             if (File.Exists(htmlPath))
                                                 File.Delete(htmlPath);
                                         }
@@ -1037,7 +1037,7 @@ namespace QuadeRio
                             catch (Exception ex)
                             {
                                 // A failure after the window was closed is the run stopping.
-                                if (!IsBreakMe)
+                                if (!blCancelProcess)
                                     TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
                             }
                             if (itemEventCount == 0)
@@ -1091,7 +1091,7 @@ namespace QuadeRio
                                 }
                                 else if (iSavingType == 1)
                                 {
-                                    string fileName = CreateMessageTextFile(message, num, strTreePath);
+                                    string fileName = GetFileNameFromMessage(message, num, strTreePath);
                                     string outputPath = folderPath + "\\" + fileName + ".msg";
                                     if (File.Exists(outputPath))
                                     {
@@ -1114,7 +1114,7 @@ namespace QuadeRio
                                 {
                                     if (iSaveOption == 8)
                                     {
-                                        string fileName = CreateMessageTextFile(message, num, strTreePath);
+                                        string fileName = GetFileNameFromMessage(message, num, strTreePath);
                                         string outputPath = folderPath + "\\" + fileName + ".mhtml";
                                         if (File.Exists(outputPath))
                                         {
@@ -1140,7 +1140,7 @@ namespace QuadeRio
                                         try
                                         {
                                             MailMessage htmlMessage = MailMessage.Load(msgPath);
-                                            string fileName = CreateMessageTextFile(message, num, strTreePath);
+                                            string fileName = GetFileNameFromMessage(message, num, strTreePath);
                                             string htmlPath = folderPath + "\\" + fileName + ".html";
                                             if (File.Exists(htmlPath))
                                             {
@@ -1265,7 +1265,7 @@ namespace QuadeRio
                                 }
                                 else if (iSavingType == 2)
                                 {
-                                    string fileName = CreateMessageTextFile(message, num, strTreePath);
+                                    string fileName = GetFileNameFromMessage(message, num, strTreePath);
                                     string outputPath = folderPath + "\\" + fileName + ".eml";
                                     if (File.Exists(outputPath) || File.Exists(outputPath + ".txt"))
                                     {
@@ -1396,7 +1396,7 @@ namespace QuadeRio
                                         header += Encoding.UTF8.GetString(bodyBytes);
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
+                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
                                         string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                         if (File.Exists(pdfPath))
                                         {
@@ -1610,7 +1610,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
+                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
                                         string pdfPath = folderPath + "\\" + fileName + ".pdf";
                                         if (File.Exists(pdfPath))
                                         {
@@ -1763,7 +1763,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
+                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
                                         string tifPath = folderPath + "\\" + fileName + ".tif";
                                         if (File.Exists(tifPath))
                                         {
@@ -1780,7 +1780,7 @@ namespace QuadeRio
                                             File.Delete(tifPath);
                                         else
                                             tifPath = folderPath + "\\" + num.ToString() + ".tif";
-                                        useOffice1.ConvertFile(htmlPath, tifPath, eDirection.TIF);
+                                        officeConverter.ConvertFile(htmlPath, tifPath, eDirection.TIF);
                                         if (File.Exists(htmlPath))
                                             File.Delete(htmlPath);
                                     }
@@ -1914,7 +1914,7 @@ namespace QuadeRio
                                         header += "<hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr><hr>";
                                         htmlMessage.HtmlBody = header;
                                         File.WriteAllBytes(htmlPath, Encoding.UTF8.GetBytes(header));
-                                        string fileName = CreateMessageTextFile(htmlMessage, num, strTreePath);
+                                        string fileName = GetFileNameFromMessage(htmlMessage, num, strTreePath);
                                         string docPath = folderPath + "\\" + fileName + ".doc";
                                         if (File.Exists(docPath))
                                         {
@@ -1931,7 +1931,7 @@ namespace QuadeRio
                                             File.Delete(docPath);
                                         else
                                             docPath = folderPath + "\\" + num.ToString() + ".doc";
-                                        useOffice1.ConvertFile(htmlPath, docPath, eDirection.DOC);
+                                        officeConverter.ConvertFile(htmlPath, docPath, eDirection.DOC);
                                         if (File.Exists(htmlPath))
                                             File.Delete(htmlPath);
                                     }
@@ -1945,13 +1945,13 @@ namespace QuadeRio
                 }
                 catch (Exception ex)
                 {
-                    if (!IsBreakMe)
+                    if (!blCancelProcess)
                         TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
                 }
             }
             catch (Exception ex)
             {
-                if (!IsBreakMe)
+                if (!blCancelProcess)
                     TopMostMessageBox.Show(ex.Message, strMessageBoxCaption);
             }
         }

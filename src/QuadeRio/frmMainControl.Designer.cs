@@ -13,7 +13,7 @@ namespace QuadeRio
 			txtSelectedFilePath = new TextBox();
 			saveFileDialog1 = new SaveFileDialog();
 			rdbFiles = new RadioButton();
-			txtOutputStorePath = new TextBox();
+			txtDestinationDir = new TextBox();
 			label4 = new Label();
 			label5 = new Label();
 			button5 = new Button();
@@ -71,7 +71,7 @@ namespace QuadeRio
 			comboSortUnsortedBy.SetBounds(100, 50, 250, 24);
 			label5.Text = "Output folder";
 			label5.SetBounds(10, 84, 90, 20);
-			txtOutputStorePath.SetBounds(100, 80, 390, 24);
+			txtDestinationDir.SetBounds(100, 80, 390, 24);
 			btnAssignName.Text = "Destination...";
 			btnAssignName.SetBounds(498, 78, 108, 26);
 			btnAssignName.Click += btnAssignName_Click;
@@ -81,7 +81,7 @@ namespace QuadeRio
 			pictureBox1.SetBounds(370, 20, 32, 32);
 			pictureBox2.SetBounds(410, 20, 32, 32);
 			pictureBox3.SetBounds(450, 20, 32, 32);
-			groupBox1.Controls.AddRange(new Control[] { label2, comboSortDuplicate, label3, comboSortUnsortedBy, label5, txtOutputStorePath, btnAssignName, label4, txtSelectedFilePath, pictureBox1, pictureBox2, pictureBox3 });
+			groupBox1.Controls.AddRange(new Control[] { label2, comboSortDuplicate, label3, comboSortUnsortedBy, label5, txtDestinationDir, btnAssignName, label4, txtSelectedFilePath, pictureBox1, pictureBox2, pictureBox3 });
 
 			label6.Text = "Progress";
 			label6.SetBounds(12, 384, 90, 20);

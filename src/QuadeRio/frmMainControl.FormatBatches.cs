@@ -29,7 +29,7 @@ namespace QuadeRio
 				{
 					// Cancellation is checked only between files; a file in progress always runs
 					// to completion.
-					if (this.IsBreakMe )
+					if (this.blCancelProcess )
 						break;
 					// The trial cap is checked before each file, so a file already started is
 					// finished. ReadFolderStructure advances iProcessedCount once per item.
@@ -72,7 +72,7 @@ namespace QuadeRio
                         				
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -82,7 +82,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 					// Assumes every listed file path starts with strSourceDirectory followed by a
@@ -131,12 +131,12 @@ namespace QuadeRio
 				// The summary is shown after both a cancel and a normal finish; only the leading
 				// text differs.
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				// Settings are saved before the dialog, so they persist even if the later steps
 				// fail.
 				SaveSettingsToReg();
@@ -153,7 +153,7 @@ namespace QuadeRio
 				// after the summary.
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
                 }
                 catch { }
 			}
@@ -176,7 +176,7 @@ namespace QuadeRio
 				int cnt = 0;
 				while(cnt < this.srcMboxFiles.Count)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -212,7 +212,7 @@ namespace QuadeRio
 					
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -222,7 +222,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 
@@ -255,12 +255,12 @@ namespace QuadeRio
 				}
 
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -272,7 +272,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
                 }
                 catch { }
 			}
@@ -293,7 +293,7 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -328,7 +328,7 @@ namespace QuadeRio
 					
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
@@ -338,7 +338,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 
@@ -377,12 +377,12 @@ namespace QuadeRio
 				}
 
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -394,7 +394,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
                 }
                 catch { }
             }
@@ -424,18 +424,18 @@ namespace QuadeRio
 				try
 				{
 					//Init UseOffice.Net component:
-					this.useOffice1 = new UseOffice();
+					this.officeConverter = new UseOffice();
 
 					// Exceptions while creating the component or setting Serial are ignored, and
 					// processing continues.
-					this.useOffice1.Serial = GlobalClass.LOADSTRING(1482);
+					this.officeConverter.Serial = GlobalClass.LOADSTRING(1482);
 				}
 				catch{}
 
 				int nRes;	
 				try
 				{
-					nRes = this.useOffice1.InitWord();
+					nRes = this.officeConverter.InitWord();
 					// A result of 4 shows a message and leaves before any file is touched, so no
 					// summary is shown and no settings are saved.
 					if (nRes == 4)
@@ -450,7 +450,7 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -485,7 +485,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -495,7 +495,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 
@@ -528,17 +528,17 @@ namespace QuadeRio
 					// Word is closed after a normal finish, a cancel or a trial-limit break, and
 					// before the summary dialog. Errors on close are ignored so the summary still
 					// appears.
-					this.useOffice1.CloseWord();
+					this.officeConverter.CloseWord();
 				}
 				catch{}
 
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -550,7 +550,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
 				}
 				catch{}
 			}
@@ -559,7 +559,7 @@ namespace QuadeRio
 				// Word is closed after a failure too.
 				try
 				{
-					this.useOffice1.CloseWord();
+					this.officeConverter.CloseWord();
 				}
 				catch{}
 				DialogResult result = MessageBox.Show(err.Message);
@@ -578,9 +578,9 @@ namespace QuadeRio
 				try
 				{
 					//Init UseOffice.Net component:
-					this.useOffice1 = new UseOffice();
+					this.officeConverter = new UseOffice();
 
-					this.useOffice1.Serial = GlobalClass.LOADSTRING(1482);
+					this.officeConverter.Serial = GlobalClass.LOADSTRING(1482);
 				}
 				catch{}
 
@@ -588,7 +588,7 @@ namespace QuadeRio
 				try
 				{
 					// A result of 4 stops the run before any file is processed.
-					nRes = this.useOffice1.InitWord();
+					nRes = this.officeConverter.InitWord();
 					if (nRes == 4)
 					{
 						string errMsg = GlobalClass.LOADSTRING(1505);
@@ -602,7 +602,7 @@ namespace QuadeRio
 				int i = 0;
 				while (i < this.srcMboxFiles.Count)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -638,7 +638,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -648,7 +648,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
@@ -680,17 +680,17 @@ namespace QuadeRio
 				{
 					// Word is closed once, after all files, whether the loop finished, was
 					// cancelled or hit the trial limit.
-					this.useOffice1.CloseWord();
+					this.officeConverter.CloseWord();
 				}
 				catch{}
 
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -702,7 +702,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
 				}
 				catch{}
 			}
@@ -710,7 +710,7 @@ namespace QuadeRio
 			{
 				try
 				{
-					this.useOffice1.CloseWord();
+					this.officeConverter.CloseWord();
 				}
 				catch{}
 				MessageBox.Show(err.Message);
@@ -727,7 +727,7 @@ namespace QuadeRio
 				int i = 0;
 				while (i < this.srcMboxFiles.Count)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -763,7 +763,7 @@ namespace QuadeRio
                         
                         try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
@@ -773,7 +773,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
@@ -804,12 +804,12 @@ namespace QuadeRio
 				}
 	
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -821,7 +821,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
 				}
 				catch{}
 			}
@@ -840,7 +840,7 @@ namespace QuadeRio
 				int strDirLen = this.strSourceDirectory .Length;
 				for (int i=0; i<this.srcMboxFiles.Count; i++)
 				{
-					if (this.IsBreakMe)
+					if (this.blCancelProcess)
 						break;
 					if (this.blDemo)
 					{
@@ -876,7 +876,7 @@ namespace QuadeRio
 						
 						try
 						{
-                            outhtmlFileName = this.txtOutputStorePath.Text + @"\" + outhtmlFileName;
+                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
 							if (!Directory.Exists(outhtmlFileName))
 							{
 								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
@@ -886,7 +886,7 @@ namespace QuadeRio
 					}
 					else
 					{
-						outhtmlFileName = this.txtOutputStorePath.Text;
+						outhtmlFileName = this.txtDestinationDir.Text;
 					}
 				
 
@@ -916,12 +916,12 @@ namespace QuadeRio
 				}
 
 				string msg;
-				if (this.IsBreakMe)
+				if (this.blCancelProcess)
 					msg = GlobalClass.LOADSTRING(129);
 				else
 					msg = GlobalClass.LOADSTRING(168);
-				msg += GlobalClass.LOADSTRING(237)+this.txtOutputStorePath.Text.Trim(); 
-                string outDir = this.txtOutputStorePath.Text;
+				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
+                string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
 				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
@@ -933,7 +933,7 @@ namespace QuadeRio
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				try
 				{
-					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtOutputStorePath.Text.Trim()));
+					System.Diagnostics.Process.Start(this.GetFileParentPath(this.txtDestinationDir.Text.Trim()));
 				}
 				catch{}
 			}

@@ -26,7 +26,7 @@ namespace QuadeRio
 				string strDestination, t, strFolder, sFolder;
 				while (i<srcMboxFiles.Count)
 				{
-					if (IsBreakMe) break; 
+					if (blCancelProcess) break; 
 					// The trial limit is checked only between files, before the next one starts.
 					if (blDemo && iProcessedCount>=5) break; 
 					a = string.Empty;  
@@ -50,7 +50,7 @@ namespace QuadeRio
 						strDestination = strFolder; 
 						try
 						{
-							strDestination = txtOutputStorePath.Text + "\\" + strDestination; 
+							strDestination = txtDestinationDir.Text + "\\" + strDestination; 
 							if (!(Directory.Exists(strDestination)))
 							{
 								DirectoryInfo di=Directory.CreateDirectory(strDestination);
@@ -61,7 +61,7 @@ namespace QuadeRio
 						}
 					}
 					else
-						strDestination = txtOutputStorePath.Text;  
+						strDestination = txtDestinationDir.Text;  
 					// Path relative to the source directory; "C:\Mail\A\B\x.mbox" gives
 					// "A\B\x.mbox". Assumes every listed file sits below strSourceDirectory.
 					sFolder = srcMboxFiles[i].ToString().Substring(n+1); 
@@ -86,10 +86,10 @@ namespace QuadeRio
 					i++;
 				}
 				string msgString;
-				if (IsBreakMe) msgString = "The process has been interruped. "; 
+				if (blCancelProcess) msgString = "The process has been interruped. "; 
 				else msgString = "The process has been completed. "; 
-				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtOutputStorePath.Text.Trim(); 
-				string strTarget = txtOutputStorePath.Text; 				
+				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtDestinationDir.Text.Trim(); 
+				string strTarget = txtDestinationDir.Text; 				
 				StopPictureMoving(); 
 				DialogResult dlgz = TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
 				if (blDemo)
@@ -103,7 +103,7 @@ namespace QuadeRio
 				}
 				try
 				{
-					System.Diagnostics.Process.Start(GetFileParentPath(txtOutputStorePath.Text.Trim())); 
+					System.Diagnostics.Process.Start(GetFileParentPath(txtDestinationDir.Text.Trim())); 
 				}
 				catch 
 				{

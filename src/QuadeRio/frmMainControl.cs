@@ -27,7 +27,7 @@ namespace QuadeRio
 
 		private string strLastFolderName = string.Empty;
 
-		private SautinSoft.UseOffice useOffice1;
+		private SautinSoft.UseOffice officeConverter;
 
 		public ArrayList srcMboxFiles = new ArrayList();
 
@@ -51,7 +51,7 @@ namespace QuadeRio
 
 		private ArrayList arListEml = new ArrayList();
 
-		private bool IsBreakMe;
+		private bool blCancelProcess;
 
 		private Thread TextConversionThread;
 
@@ -79,7 +79,7 @@ namespace QuadeRio
 
 		private RadioButton rdbFiles;
 
-		private TextBox txtOutputStorePath;
+		private TextBox txtDestinationDir;
 
 		private Label label4;
 
@@ -207,7 +207,7 @@ namespace QuadeRio
 			return true;
 		}
 
-		private string CreateMessageTextFile(Aspose.Email.MailMessage maDecodeMsg, int iCounter, string strSrcFileName)
+		private string GetFileNameFromMessage(Aspose.Email.MailMessage maDecodeMsg, int iCounter, string strSrcFileName)
 		{
 			string strFolderNameOut = string.Empty;
 			string strFileName = string.Empty;
@@ -352,7 +352,7 @@ namespace QuadeRio
 				int length = strSourceDirectory.Length;
 				for (int i = 0; i < srcMboxFiles.Count; i++)
 				{
-					if (IsBreakMe)
+					if (blCancelProcess)
 					{
 						break;
 					}
@@ -414,7 +414,7 @@ namespace QuadeRio
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
 				personalStorage = null;
-				string text2 = (IsBreakMe ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
+				string text2 = (blCancelProcess ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
 				text2 += GlobalClass.LOADSTRING(237);
 				text2 += txtSelectedFilePath.Text.Trim();
 				string text3 = string.Empty;
@@ -512,7 +512,7 @@ namespace QuadeRio
 			}
 			else if (folderBrowserDialog1.ShowDialog() == DialogResult.OK)
 			{
-				txtOutputStorePath.Text = ToBackslashPath(folderBrowserDialog1.SelectedPath);
+				txtDestinationDir.Text = ToBackslashPath(folderBrowserDialog1.SelectedPath);
 			}
 		}
 
@@ -552,7 +552,7 @@ namespace QuadeRio
 		// A running conversion stops before its next file.
 		private void frmMainControl_FormClosing(object sender, FormClosingEventArgs e)
 		{
-			IsBreakMe = true;
+			blCancelProcess = true;
 		}
 
 		// The folder part of a path, without its last backslash.
@@ -573,7 +573,7 @@ namespace QuadeRio
 			}
 			using (key)
 			{
-				txtOutputStorePath.Text = key.GetValue("OutputFolder", txtOutputStorePath.Text).ToString();
+				txtDestinationDir.Text = key.GetValue("OutputFolder", txtDestinationDir.Text).ToString();
 				int format = (int)key.GetValue("Format", 0);
 				if (format < comboSortDuplicate.Items.Count)
 				{
@@ -586,7 +586,7 @@ namespace QuadeRio
 		{
 			using (RegistryKey key = Registry.CurrentUser.CreateSubKey(strSettingsKey))
 			{
-				key.SetValue("OutputFolder", txtOutputStorePath.Text);
+				key.SetValue("OutputFolder", txtDestinationDir.Text);
 				key.SetValue("Format", iSaveOption);
 			}
 		}

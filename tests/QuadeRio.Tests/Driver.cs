@@ -76,7 +76,7 @@ namespace QuadeRio.Tests
         // Runs btnConvert for a format and waits until the window is idle again.
         public void Convert(int format)
         {
-            Get<TextBox>("txtOutputStorePath").Text = Output;
+            Get<TextBox>("txtDestinationDir").Text = Output;
             Directory.CreateDirectory(Output);
             Get<ComboBox>("comboSortDuplicate").SelectedIndex = format;
             Call("btnConvert_Click", null, EventArgs.Empty);

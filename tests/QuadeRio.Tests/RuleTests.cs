@@ -25,7 +25,7 @@ namespace QuadeRio.Tests
                 Func<int, string, string> name = (mode, source) =>
                 {
                     driver.Set("iSortUnsortedBy", mode);
-                    return (string)driver.Call("CreateMessageTextFile", message, 42, source);
+                    return (string)driver.Call("GetFileNameFromMessage", message, 42, source);
                 };
                 // Mode 0: the source file's name without its extension, or nothing without a folder.
                 Assert.Equal("box.v1", name(0, "C:\\a\\box.v1.ics"));

@@ -10,7 +10,7 @@ namespace QuadeRio.Tests
     /// <summary>
     /// Picking sources, the trial, closing the window and the saved settings.
     /// </summary>
-    public class JobTests
+    public class WindowTests
     {
         [Fact]
         public void PickedFolderIsMirroredBelowTheDestination()
@@ -94,7 +94,7 @@ namespace QuadeRio.Tests
             }
             using (Driver driver = new Driver())
             {
-                Assert.Equal(output, driver.Get<TextBox>("txtOutputStorePath").Text);
+                Assert.Equal(output, driver.Get<TextBox>("txtDestinationDir").Text);
                 Assert.Equal(3, driver.Get<ComboBox>("comboSortDuplicate").SelectedIndex);
             }
         }
