@@ -16,7 +16,7 @@ namespace QuadeRio
 {
     public partial class frmMainControl : Form
     {
-        public void ReadFolderStructure(
+        public void ConvertCalendarFile(
             int num,
             int iSavingType,
             FolderInfo folderInfo_Write,

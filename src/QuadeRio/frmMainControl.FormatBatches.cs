@@ -14,12 +14,12 @@ namespace QuadeRio
 	public partial class frmMainControl : System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Converts every file in srcMboxFiles to PDF under the destination, mirroring the source
+		/// Converts every file in srcMboxFiles to MSG under the destination, mirroring the source
 		/// folder tree. It then saves settings, reports the result, opens the destination and
 		/// starts the page returned by GetFileParentPath. Any exception ends the batch with only the error
 		/// text shown, and files already written remain.
 		/// </summary>
-		private void MboxToPDF()
+		private void ConvertToMSG()
 		{
 			try
 			{
@@ -32,7 +32,7 @@ namespace QuadeRio
 					if (this.blCancelProcess )
 						break;
 					// The trial cap is checked before each file, so a file already started is
-					// finished. ReadFolderStructure advances iProcessedCount once per item.
+					// finished. ConvertCalendarFile advances iProcessedCount once per item.
 					if (this.blDemo)
 					{
 						if (this.iProcessedCount >= 5)
@@ -123,9 +123,9 @@ namespace QuadeRio
 						}
 					}
 					// The second argument is the only thing that differs between the format loops:
-					// 1 here, 2 for HTML, 4 for RTF, 5 for XML, 6 for MSG, 7 for DOC and 8 for
-					// DOCX.
-					ReadFolderStructure(i,1,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					// 1 here, 2 for EML, 4 for MBOX, 5 and 6 for the two kinds of PDF, 7 for TIFF and
+					// 8 for DOC.
+					ConvertCalendarFile(i,1,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
 				}
 
 				// The summary is shown after both a cancel and a normal finish; only the leading
@@ -165,10 +165,10 @@ namespace QuadeRio
 			}
 		}
 		/// <summary>
-		/// Same steps as MboxToPDF with a while loop; cnt must advance at the bottom of the loop,
+		/// Same steps as ConvertToMSG with a while loop; cnt must advance at the bottom of the loop,
 		/// or the same file would be converted forever.
 		/// </summary>
-		private void MboxToHTML()
+		private void ConvertToEML()
 		{
 			try
 			{
@@ -249,7 +249,7 @@ namespace QuadeRio
 						}
 					}
 
-					ReadFolderStructure(cnt,2,null,outhtmlFileName,this.srcMboxFiles[cnt].ToString(),"");										
+					ConvertCalendarFile(cnt,2,null,outhtmlFileName,this.srcMboxFiles[cnt].ToString(),"");										
 					// Every path through the loop body that does not break reaches this line.
 					cnt++;
 				}
@@ -284,9 +284,9 @@ namespace QuadeRio
 		}
 
         /// <summary>
-        /// Same steps as MboxToPDF, followed by a single release of mboxWriter after all files.
+        /// Same steps as ConvertToMSG, followed by a single release of mboxWriter after all files.
         /// </summary>
-        private void MboxToRTF()
+        private void ConvertToMBOX()
 		{
 			try
 			{
@@ -364,7 +364,7 @@ namespace QuadeRio
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ReadFolderStructure(i,4,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					ConvertCalendarFile(i,4,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
 				}
 
 				// mboxWriter is released once for the whole run, not per file, and set to null so later
@@ -411,10 +411,10 @@ namespace QuadeRio
 		}		
 
 		/// <summary>
-		/// Same steps as MboxToPDF, but Word is started once before the loop and closed once after
+		/// Same steps as ConvertToMSG, but Word is started once before the loop and closed once after
 		/// it.
 		/// </summary>
-		private void MboxToDOC()
+		private void ConvertToTIFF()
 		{
 			try
 			{
@@ -521,7 +521,7 @@ namespace QuadeRio
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ReadFolderStructure(i,7,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");		
+					ConvertCalendarFile(i,7,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");		
 				}
 				try
 				{
@@ -566,9 +566,9 @@ namespace QuadeRio
 			}
 		}
 		/// <summary>
-		/// Same as MboxToDOC with a while loop; i must advance at the bottom of the loop.
+		/// Same as ConvertToTIFF with a while loop; i must advance at the bottom of the loop.
 		/// </summary>
-		private void MboxToDOCX()
+		private void ConvertToDOC()
 		{
 			try
 			{
@@ -673,7 +673,7 @@ namespace QuadeRio
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ReadFolderStructure(i,8,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					ConvertCalendarFile(i,8,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
 					i++;
 				}
 				try
@@ -717,9 +717,9 @@ namespace QuadeRio
 			}
 		}
 		/// <summary>
-		/// Same steps as MboxToPDF with a while loop; i must advance at the bottom of the loop.
+		/// Same steps as ConvertToMSG with a while loop; i must advance at the bottom of the loop.
 		/// </summary>
-		private void MboxToXML()
+		private void ConvertToPDFWithEmbeddedAttachments()
 		{
 			try
 			{
@@ -798,7 +798,7 @@ namespace QuadeRio
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ReadFolderStructure(i,5,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");																		
+					ConvertCalendarFile(i,5,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");																		
 					// Without this increment the same file would be reprocessed endlessly.
 					i++;
 				}
@@ -831,9 +831,9 @@ namespace QuadeRio
 			}
 		}
 		/// <summary>
-		/// Same steps as MboxToPDF; only the format argument passed to ReadFolderStructure differs.
+		/// Same steps as ConvertToMSG; only the format argument passed to ConvertCalendarFile differs.
 		/// </summary>
-		private void MboxToMSG()
+		private void ConvertToPDFWithAttachmentFiles()
 		{
 			try
 			{
@@ -912,7 +912,7 @@ namespace QuadeRio
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ReadFolderStructure(i,6,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");													
+					ConvertCalendarFile(i,6,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");													
 				}
 
 				string msg;

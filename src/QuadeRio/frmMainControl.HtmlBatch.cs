@@ -10,10 +10,10 @@ namespace QuadeRio
 	public partial class frmMainControl : System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Converts each listed mailbox file into the destination, recreating its subfolder path
+		/// Converts each listed calendar file to HTML or MHTML, recreating its subfolder path
 		/// below a folder named after the source directory.
 		/// </summary>
-		private void doXXX()
+		private void ConvertToHTML()
 		{
 			try
 			{
@@ -82,7 +82,7 @@ namespace QuadeRio
 							strDestination = strDestination + "\\" + t; 
 						sFolder = sFolder.Remove(0, iPos+1); 
 					}
-					ReadFolderStructure(i, 3, null , strDestination ,srcMboxFiles[i].ToString() ,""); 
+					ConvertCalendarFile(i, 3, null , strDestination ,srcMboxFiles[i].ToString() ,""); 
 					i++;
 				}
 				string msgString;

@@ -409,7 +409,7 @@ namespace QuadeRio
 							str = str.Remove(0, num + 1);
 						}
 					}
-					ReadFolderStructure(i, 0, folderInfo, "", srcMboxFiles[i].ToString(), "");
+					ConvertCalendarFile(i, 0, folderInfo, "", srcMboxFiles[i].ToString(), "");
 				}
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
@@ -519,7 +519,7 @@ namespace QuadeRio
 		private void btnConvert_Click(object sender, EventArgs e)
 		{
 			iSaveOption = comboSortDuplicate.SelectedIndex;
-			ThreadStart[] conversions = { CreatePSTFile, MboxToPDF, MboxToHTML, MboxToHTML, MboxToRTF, doXXX, MboxToXML, MboxToMSG, doXXX, MboxToDOC, MboxToDOCX };
+			ThreadStart[] conversions = { CreatePSTFile, ConvertToMSG, ConvertToEML, ConvertToEML, ConvertToMBOX, ConvertToHTML, ConvertToPDFWithEmbeddedAttachments, ConvertToPDFWithAttachmentFiles, ConvertToHTML, ConvertToTIFF, ConvertToDOC };
 			ThreadStart conversion = conversions[iSaveOption];
 			button5.Enabled = btnAssignName.Enabled = btnConvert.Enabled = comboSortDuplicate.Enabled = false;
 			TextConversionThread = new Thread(() =>
