@@ -16,7 +16,7 @@ namespace QuadeRio
 			txtDestinationDir = new TextBox();
 			label4 = new Label();
 			label5 = new Label();
-			button5 = new Button();
+			btnSource = new Button();
 			folderBrowserDialog1 = new FolderBrowserDialog();
 			label6 = new Label();
 			progressBar2 = new ProgressBar();
@@ -27,14 +27,14 @@ namespace QuadeRio
 			pictureBox1 = new PictureBox();
 			pictureBox2 = new PictureBox();
 			btnActivate = new Button();
-			comboSortUnsortedBy = new ComboBox();
-			comboSortDuplicate = new ComboBox();
+			comboFileNaming = new ComboBox();
+			comboSaveFormat = new ComboBox();
 			label3 = new Label();
 			label2 = new Label();
 			btnConvert = new Button();
-			label8 = new Label();
+			lblConvertedCount = new Label();
 			pictureBox3 = new PictureBox();
-			btnAssignName = new Button();
+			btnDestination = new Button();
 
 			label1.Text = "Calendar files (.ics, .vcs)";
 			label1.SetBounds(12, 12, 200, 20);
@@ -45,9 +45,9 @@ namespace QuadeRio
 			rdbFolder.Text = "Folder";
 			rdbFolder.Checked = true;
 			rdbFolder.SetBounds(310, 10, 80, 24);
-			button5.Text = "Source...";
-			button5.SetBounds(520, 8, 108, 26);
-			button5.Click += button5_Click;
+			btnSource.Text = "Source...";
+			btnSource.SetBounds(520, 8, 108, 26);
+			btnSource.Click += btnSource_Click;
 			dataGridView1.SetBounds(12, 40, 616, 150);
 			dataGridView1.AllowUserToAddRows = false;
 			dataGridView1.ReadOnly = true;
@@ -61,27 +61,27 @@ namespace QuadeRio
 			groupBox1.SetBounds(12, 200, 616, 170);
 			label2.Text = "Format";
 			label2.SetBounds(10, 24, 90, 20);
-			comboSortDuplicate.DropDownStyle = ComboBoxStyle.DropDownList;
-			comboSortDuplicate.Items.AddRange(new object[] { "PST", "MSG", "EML", "TXT", "MBOX", "HTML", "PDF (attachments embedded)", "PDF (attachment files)", "MHTML", "TIFF", "DOC" });
-			comboSortDuplicate.SetBounds(100, 20, 250, 24);
+			comboSaveFormat.DropDownStyle = ComboBoxStyle.DropDownList;
+			comboSaveFormat.Items.AddRange(new object[] { "PST", "MSG", "EML", "TXT", "MBOX", "HTML", "PDF (attachments embedded)", "PDF (attachment files)", "MHTML", "TIFF", "DOC" });
+			comboSaveFormat.SetBounds(100, 20, 250, 24);
 			label3.Text = "File names";
 			label3.SetBounds(10, 54, 90, 20);
-			comboSortUnsortedBy.DropDownStyle = ComboBoxStyle.DropDownList;
-			comboSortUnsortedBy.Items.AddRange(new object[] { "Source file", "Subject, date", "From, subject, date", "From, subject, day first", "Date, from, subject", "Date and time, from, subject", "Date and time", "From, date and time", "Month first, subject, from", "Date, from, subject (year first)", "Item number" });
-			comboSortUnsortedBy.SetBounds(100, 50, 250, 24);
+			comboFileNaming.DropDownStyle = ComboBoxStyle.DropDownList;
+			comboFileNaming.Items.AddRange(new object[] { "Source file", "Subject, date", "From, subject, date", "From, subject, day first", "Date, from, subject", "Date and time, from, subject", "Date and time", "From, date and time", "Month first, subject, from", "Date, from, subject (year first)", "Item number" });
+			comboFileNaming.SetBounds(100, 50, 250, 24);
 			label5.Text = "Output folder";
 			label5.SetBounds(10, 84, 90, 20);
 			txtDestinationDir.SetBounds(100, 80, 390, 24);
-			btnAssignName.Text = "Destination...";
-			btnAssignName.SetBounds(498, 78, 108, 26);
-			btnAssignName.Click += btnAssignName_Click;
+			btnDestination.Text = "Destination...";
+			btnDestination.SetBounds(498, 78, 108, 26);
+			btnDestination.Click += btnDestination_Click;
 			label4.Text = "PST file";
 			label4.SetBounds(10, 114, 90, 20);
 			txtSelectedFilePath.SetBounds(100, 110, 390, 24);
 			pictureBox1.SetBounds(370, 20, 32, 32);
 			pictureBox2.SetBounds(410, 20, 32, 32);
 			pictureBox3.SetBounds(450, 20, 32, 32);
-			groupBox1.Controls.AddRange(new Control[] { label2, comboSortDuplicate, label3, comboSortUnsortedBy, label5, txtDestinationDir, btnAssignName, label4, txtSelectedFilePath, pictureBox1, pictureBox2, pictureBox3 });
+			groupBox1.Controls.AddRange(new Control[] { label2, comboSaveFormat, label3, comboFileNaming, label5, txtDestinationDir, btnDestination, label4, txtSelectedFilePath, pictureBox1, pictureBox2, pictureBox3 });
 
 			label6.Text = "Progress";
 			label6.SetBounds(12, 384, 90, 20);
@@ -89,8 +89,8 @@ namespace QuadeRio
 			progressBar2.SetBounds(100, 406, 528, 10);
 			label7.Text = "Items converted";
 			label7.SetBounds(12, 428, 110, 20);
-			label8.Text = "0";
-			label8.SetBounds(130, 428, 80, 20);
+			lblConvertedCount.Text = "0";
+			lblConvertedCount.SetBounds(130, 428, 80, 20);
 			btnActivate.Text = "Activate";
 			btnActivate.SetBounds(400, 424, 108, 28);
 			btnConvert.Text = "Convert";
@@ -106,7 +106,7 @@ namespace QuadeRio
 			FormBorderStyle = FormBorderStyle.FixedSingle;
 			MaximizeBox = false;
 			StartPosition = FormStartPosition.CenterScreen;
-			Controls.AddRange(new Control[] { label1, rdbFiles, rdbFolder, button5, dataGridView1, dataGridView2, groupBox1, label6, progressBar1, progressBar2, label7, label8, btnActivate, btnConvert });
+			Controls.AddRange(new Control[] { label1, rdbFiles, rdbFolder, btnSource, dataGridView1, dataGridView2, groupBox1, label6, progressBar1, progressBar2, label7, lblConvertedCount, btnActivate, btnConvert });
 			Load += frmMainControl_Load;
 		}
 	}

@@ -90,7 +90,7 @@ namespace QuadeRio
 				else msgString = "The process has been completed. "; 
 				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtDestinationDir.Text.Trim(); 
 				string strTarget = txtDestinationDir.Text; 				
-				StopPictureMoving(); 
+				EnableControls(); 
 				DialogResult dlgz = TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
 				if (blDemo)
 				{

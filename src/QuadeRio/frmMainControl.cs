@@ -39,8 +39,6 @@ namespace QuadeRio
 
 		public string strMessageBoxCaption;
 
-		private string strOutputFileName;
-
 		private string OutLookFormat = string.Empty;
 
 		public string strSourceDirectory;
@@ -57,13 +55,9 @@ namespace QuadeRio
 
 		private string strCurrentMboxFileName;
 
-		private int index = 1;
-
 		private ArrayList strFolderArray = new ArrayList();
 
-		private int iSortUnsortedBy;
-
-		private int iSortDuplicateBy;
+		private int iFileNaming;
 
 		private IContainer components = null;
 
@@ -85,7 +79,7 @@ namespace QuadeRio
 
 		private Label label5;
 
-		private Button button5;
+		private Button btnSource;
 
 		private FolderBrowserDialog folderBrowserDialog1;
 
@@ -107,9 +101,9 @@ namespace QuadeRio
 
 		private Button btnActivate;
 
-		private ComboBox comboSortUnsortedBy;
+		private ComboBox comboFileNaming;
 
-		private ComboBox comboSortDuplicate;
+		private ComboBox comboSaveFormat;
 
 		private Label label3;
 
@@ -117,11 +111,11 @@ namespace QuadeRio
 
 		private Button btnConvert;
 
-		private Label label8;
+		private Label lblConvertedCount;
 
 		private PictureBox pictureBox3;
 
-		private Button btnAssignName;
+		private Button btnDestination;
 
 		public frmMainControl()
 		{
@@ -129,7 +123,7 @@ namespace QuadeRio
 			base.FormClosing += frmMainControl_FormClosing;
 		}
 
-		private void AnimateText()
+		private void CenterTitle()
 		{
 			Graphics graphics = CreateGraphics();
 			// Half the form width minus half the title width is the space left of a centered
@@ -161,12 +155,12 @@ namespace QuadeRio
 
 		private void frmMainControl_Load(object sender, EventArgs e)
 		{
-			bool flag = frmMainControl_Load1();
+			InitializeControls();
 			LoadSettings();
-			AnimateText();
+			CenterTitle();
 		}
 
-		private bool frmMainControl_Load1()
+		private bool InitializeControls()
 		{
 			if (blDemo)
 			{
@@ -177,13 +171,12 @@ namespace QuadeRio
 				btnActivate.Visible = true;
 				pictureBox1.Enabled = false;
 			}
-			// Sorting starts at mode 0, and its combo box is disabled, so that mode stays in force
+			// File naming starts at mode 0, and its combo box is disabled, so that mode stays in force
 			// unless something else enables it.
-			iSortUnsortedBy = 0;
-			comboSortUnsortedBy.SelectedIndex = 0;
-			comboSortDuplicate.SelectedIndex = 0;
-			iSortDuplicateBy = 0;
-			comboSortUnsortedBy.Enabled = false;
+			iFileNaming = 0;
+			comboFileNaming.SelectedIndex = 0;
+			comboSaveFormat.SelectedIndex = 0;
+			comboFileNaming.Enabled = false;
 			txtSelectedFilePath.Text = Environment.GetFolderPath(Environment.SpecialFolder.Desktop);
 			saveFileDialog1.InitialDirectory = txtSelectedFilePath.Text;
 			OutLookFormat = GlobalClass.LOADSTRING(4);
@@ -197,12 +190,12 @@ namespace QuadeRio
 			// 5 to 10 and keeps only the first five choices. The list needs at least eleven items.
 			if (!blProfessionalEd)
 			{
-				comboSortDuplicate.Items.RemoveAt(5);
-				comboSortDuplicate.Items.RemoveAt(5);
-				comboSortDuplicate.Items.RemoveAt(5);
-				comboSortDuplicate.Items.RemoveAt(5);
-				comboSortDuplicate.Items.RemoveAt(5);
-				comboSortDuplicate.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
+				comboSaveFormat.Items.RemoveAt(5);
 			}
 			return true;
 		}
@@ -279,9 +272,9 @@ namespace QuadeRio
 			catch
 			{
 			}
-			// iSortUnsortedBy picks the naming scheme, from 0 to 10. Any other value returns an
+			// iFileNaming picks the naming scheme, from 0 to 10. Any other value returns an
 			// empty name.
-			if (iSortUnsortedBy == 0)
+			if (iFileNaming == 0)
 			{
 				string value = string.Empty;
 				// Mode 0 uses the source file name without its extension, so "C:\a\box.mbox" gives
@@ -298,43 +291,43 @@ namespace QuadeRio
 				}
 				strFolderNameOut = value;
 			}
-			else if (iSortUnsortedBy == 1)
+			else if (iFileNaming == 1)
 			{
 				strFolderNameOut = strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
-			else if (iSortUnsortedBy == 2)
+			else if (iFileNaming == 2)
 			{
 				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay;
 			}
-			else if (iSortUnsortedBy == 3)
+			else if (iFileNaming == 3)
 			{
 				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
-			else if (iSortUnsortedBy == 4)
+			else if (iFileNaming == 4)
 			{
 				strFolderNameOut = strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
-			else if (iSortUnsortedBy == 5)
+			else if (iFileNaming == 5)
 			{
 				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(1) + strDateHour + GlobalClass.LOADSTRING(75) + strDateMinute + GlobalClass.LOADSTRING(75) + strDateSecond + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
-			else if (iSortUnsortedBy == 6)
+			else if (iFileNaming == 6)
 			{
 				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
-			else if (iSortUnsortedBy == 7)
+			else if (iFileNaming == 7)
 			{
 				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
-			else if (iSortUnsortedBy == 8)
+			else if (iFileNaming == 8)
 			{
 				strFolderNameOut = strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strFrmAddr;
 			}
-			else if (iSortUnsortedBy == 9)
+			else if (iFileNaming == 9)
 			{
 				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
-			else if (iSortUnsortedBy == 10)
+			else if (iFileNaming == 10)
 			{
 				// Mode 10 ignores the message content and uses only the counter passed in.
 				strFolderNameOut = iCounter.ToString();
@@ -427,7 +420,7 @@ namespace QuadeRio
 					text3 = txtSelectedFilePath.Text.Substring(0);
 					text3 = text3.Remove(num2 + 1);
 				}
-				StopPictureMoving();
+				EnableControls();
 				DialogResult num3 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
 				if (blDemo)
 				{
@@ -451,19 +444,19 @@ namespace QuadeRio
 			catch (Exception ex)
 			{
 				// Any failure during conversion closes a storage still open, shows its message and
-				// stops the animation.
+				// enables the controls again.
 				if (personalStorage != null)
 				{
 					personalStorage.Dispose();
 				}
 				DialogResult num5 = MessageBox.Show(ex.Message);
-				StopPictureMoving();
+				EnableControls();
 			}
 		}
 
 		private int iSaveOption;
 
-		private void button5_Click(object sender, EventArgs e)
+		private void btnSource_Click(object sender, EventArgs e)
 		{
 			if (rdbFiles.Checked && openFileDialog1.ShowDialog() == DialogResult.OK)
 			{
@@ -501,9 +494,9 @@ namespace QuadeRio
 			return path.TrimEnd(Path.DirectorySeparatorChar).Replace(Path.DirectorySeparatorChar, '\\');
 		}
 
-		private void btnAssignName_Click(object sender, EventArgs e)
+		private void btnDestination_Click(object sender, EventArgs e)
 		{
-			if (comboSortDuplicate.SelectedIndex == 0)
+			if (comboSaveFormat.SelectedIndex == 0)
 			{
 				if (saveFileDialog1.ShowDialog() == DialogResult.OK)
 				{
@@ -518,14 +511,14 @@ namespace QuadeRio
 
 		private void btnConvert_Click(object sender, EventArgs e)
 		{
-			iSaveOption = comboSortDuplicate.SelectedIndex;
+			iSaveOption = comboSaveFormat.SelectedIndex;
 			ThreadStart[] conversions = { CreatePSTFile, ConvertToMSG, ConvertToEML, ConvertToEML, ConvertToMBOX, ConvertToHTML, ConvertToPDFWithEmbeddedAttachments, ConvertToPDFWithAttachmentFiles, ConvertToHTML, ConvertToTIFF, ConvertToDOC };
 			ThreadStart conversion = conversions[iSaveOption];
-			button5.Enabled = btnAssignName.Enabled = btnConvert.Enabled = comboSortDuplicate.Enabled = false;
+			btnSource.Enabled = btnDestination.Enabled = btnConvert.Enabled = comboSaveFormat.Enabled = false;
 			TextConversionThread = new Thread(() =>
 			{
 				conversion();
-				StopPictureMoving();
+				EnableControls();
 			});
 			TextConversionThread.Start();
 		}
@@ -533,11 +526,11 @@ namespace QuadeRio
 		// Shows the count of converted items.
 		private void ShowProgress(int iCount)
 		{
-			Invoke(new MethodInvoker(() => label8.Text = iCount.ToString()));
+			Invoke(new MethodInvoker(() => lblConvertedCount.Text = iCount.ToString()));
 		}
 
 		// Ends what btnConvert started, so the window is idle again.
-		private void StopPictureMoving()
+		private void EnableControls()
 		{
 			if (IsDisposed)
 			{
@@ -545,7 +538,7 @@ namespace QuadeRio
 			}
 			BeginInvoke(new MethodInvoker(() =>
 			{
-				button5.Enabled = btnAssignName.Enabled = btnConvert.Enabled = comboSortDuplicate.Enabled = true;
+				btnSource.Enabled = btnDestination.Enabled = btnConvert.Enabled = comboSaveFormat.Enabled = true;
 			}));
 		}
 
@@ -575,9 +568,9 @@ namespace QuadeRio
 			{
 				txtDestinationDir.Text = key.GetValue("OutputFolder", txtDestinationDir.Text).ToString();
 				int format = (int)key.GetValue("Format", 0);
-				if (format < comboSortDuplicate.Items.Count)
+				if (format < comboSaveFormat.Items.Count)
 				{
-					comboSortDuplicate.SelectedIndex = format;
+					comboSaveFormat.SelectedIndex = format;
 				}
 			}
 		}

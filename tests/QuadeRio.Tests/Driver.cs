@@ -66,7 +66,7 @@ namespace QuadeRio.Tests
             return typeof(frmMainControl).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Static).Invoke(Form, args);
         }
 
-        // Picks the source folder (or, with files, those files) as button5 does after its dialog.
+        // Picks the source folder (or, with files, those files) as btnSource does after its dialog.
         public void Pick(params string[] files)
         {
             Get<RadioButton>("rdbFiles").Checked = files.Length > 0;
@@ -78,7 +78,7 @@ namespace QuadeRio.Tests
         {
             Get<TextBox>("txtDestinationDir").Text = Output;
             Directory.CreateDirectory(Output);
-            Get<ComboBox>("comboSortDuplicate").SelectedIndex = format;
+            Get<ComboBox>("comboSaveFormat").SelectedIndex = format;
             Call("btnConvert_Click", null, EventArgs.Empty);
             Wait();
         }

@@ -24,7 +24,7 @@ namespace QuadeRio.Tests
                 message.Date = new DateTime(2026, 1, 5, 9, 7, 3);
                 Func<int, string, string> name = (mode, source) =>
                 {
-                    driver.Set("iSortUnsortedBy", mode);
+                    driver.Set("iFileNaming", mode);
                     return (string)driver.Call("GetFileNameFromMessage", message, 42, source);
                 };
                 // Mode 0: the source file's name without its extension, or nothing without a folder.
@@ -105,7 +105,7 @@ namespace QuadeRio.Tests
                 driver.Convert(1);
                 Assert.Empty(driver.Outputs());
                 Assert.StartsWith("168237", driver.Boxes[0]);
-                Assert.Equal("0", driver.Get<System.Windows.Forms.Label>("label8").Text);
+                Assert.Equal("0", driver.Get<System.Windows.Forms.Label>("lblConvertedCount").Text);
             }
         }
 

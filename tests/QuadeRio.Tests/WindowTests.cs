@@ -52,7 +52,7 @@ namespace QuadeRio.Tests
                 driver.Pick();
                 driver.Convert(2);
                 Assert.Equal(5, driver.Outputs().Length);
-                Assert.Equal("5", driver.Get<Label>("label8").Text);
+                Assert.Equal("5", driver.Get<Label>("lblConvertedCount").Text);
                 Assert.Equal("304", driver.Boxes[1]);
 
                 // The count holds for the session: a second run converts nothing.
@@ -72,7 +72,7 @@ namespace QuadeRio.Tests
                 driver.Write("c.ics", Driver.Event("C", "20260105T100000Z"));
                 driver.Pick();
                 // The user closes the window as soon as the first item shows.
-                driver.Get<Label>("label8").TextChanged += (sender, e) => driver.Form.Close();
+                driver.Get<Label>("lblConvertedCount").TextChanged += (sender, e) => driver.Form.Close();
                 driver.Convert(1);
                 Assert.True(driver.Form.IsDisposed);
                 Assert.Equal(new[] { "Mail/a.msg" }, driver.Outputs());
@@ -95,7 +95,7 @@ namespace QuadeRio.Tests
             using (Driver driver = new Driver())
             {
                 Assert.Equal(output, driver.Get<TextBox>("txtDestinationDir").Text);
-                Assert.Equal(3, driver.Get<ComboBox>("comboSortDuplicate").SelectedIndex);
+                Assert.Equal(3, driver.Get<ComboBox>("comboSaveFormat").SelectedIndex);
             }
         }
     }
