@@ -14,7 +14,7 @@ namespace QuadeRio
 	public partial class frmMainControl : System.Windows.Forms.Form
 	{
 		/// <summary>
-		/// Converts every file in srcMboxFiles to MSG under the destination, mirroring the source
+		/// Converts every file in srcCalendarFiles to MSG under the destination, mirroring the source
 		/// folder tree. It then saves settings, reports the result, opens the destination and
 		/// starts the page returned by GetFileParentPath. Any exception ends the batch with only the error
 		/// text shown, and files already written remain.
@@ -25,7 +25,7 @@ namespace QuadeRio
 			{
 				int strDirLen = this.strSourceDirectory .Length;
 				
-				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				for (int i=0; i<this.srcCalendarFiles.Count; i++)
 				{
 					// Cancellation is checked only between files; a file in progress always runs
 					// to completion.
@@ -42,23 +42,23 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
 						// Holds the file name with its extension. When the path has no backslash,
 						// it keeps the value from the previous file.
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					
 					string parDir = string.Empty;
 					// The destination gets a folder named after the last segment of the source
@@ -68,28 +68,28 @@ namespace QuadeRio
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
                         				
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
 					// Assumes every listed file path starts with strSourceDirectory followed by a
 					// backslash. For example, source "C:\Mail" and file
-					// "C:\Mail\2019\Q1\Inbox.mbox" give "2019\Q1\Inbox.mbox". A shorter path makes
+					// "C:\Mail\2019\Q1\Inbox.ics" give "2019\Q1\Inbox.ics". A shorter path makes
 					// Substring throw, and the outer catch then ends the whole batch.
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					// Subfolders are rebuilt only when the source path holds a backslash.
 					// Otherwise every file is written straight into the destination root and the
@@ -100,7 +100,7 @@ namespace QuadeRio
 						{
 							// Each pass takes one folder segment off the front of the relative
 							// path. The last segment is the file name, which has no backslash
-							// after it and so ends the loop. "2019\Q1\Inbox.mbox" creates
+							// after it and so ends the loop. "2019\Q1\Inbox.ics" creates
 							// dest\Mail\2019 and then dest\Mail\2019\Q1, and the output folder
 							// passed on is the deepest one.
 							num = strRelativePath.IndexOf('\\');
@@ -110,14 +110,14 @@ namespace QuadeRio
 							// Both branches extend the path in the same way; only a missing folder
 							// is created. Unlike the top folder above, a failure here is not
 							// swallowed and aborts every remaining file.
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
@@ -125,7 +125,7 @@ namespace QuadeRio
 					// The second argument is the only thing that differs between the format loops:
 					// 1 here, 2 for EML, 4 for MBOX, 5 and 6 for the two kinds of PDF, 7 for TIFF and
 					// 8 for DOC.
-					ConvertCalendarFile(i,1,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					ConvertCalendarFile(i,1,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");										
 				}
 
 				// The summary is shown after both a cancel and a normal finish; only the leading
@@ -140,11 +140,11 @@ namespace QuadeRio
 				// Settings are saved before the dialog, so they persist even if the later steps
 				// fail.
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				// The folder is opened only if it exists, which it may not if nothing was written.
 				if(Directory.Exists(outDir))
@@ -161,7 +161,7 @@ namespace QuadeRio
 			{
 				// Reached for any uncaught error in the batch; no summary is shown, settings are
 				// not saved and the destination is not opened.
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 		}
 		/// <summary>
@@ -174,7 +174,7 @@ namespace QuadeRio
 			{
 				int strDirLen = this.strSourceDirectory .Length;
 				int cnt = 0;
-				while(cnt < this.srcMboxFiles.Count)
+				while(cnt < this.srcCalendarFiles.Count)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -187,46 +187,46 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[cnt].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[cnt].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[cnt].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[cnt].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					string parDir = string.Empty;
 					
 					int intIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(intIndex!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(intIndex+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
 					
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
 
-					string strRelativePath = this.srcMboxFiles[cnt].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[cnt].ToString().Substring(strDirLen+1);
 					intIndex = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(intIndex!=-1)
 					{
@@ -236,20 +236,20 @@ namespace QuadeRio
 							if (intIndex == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,intIndex);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,intIndex+1);
 						}
 					}
 
-					ConvertCalendarFile(cnt,2,null,outhtmlFileName,this.srcMboxFiles[cnt].ToString(),"");										
+					ConvertCalendarFile(cnt,2,null,outputFolder,this.srcCalendarFiles[cnt].ToString(),"");										
 					// Every path through the loop body that does not break reaches this line.
 					cnt++;
 				}
@@ -262,11 +262,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -278,7 +278,7 @@ namespace QuadeRio
 			}
 			catch(Exception err)
 			{
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 
 		}
@@ -291,7 +291,7 @@ namespace QuadeRio
 			try
 			{
 				int strDirLen = this.strSourceDirectory .Length;
-				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				for (int i=0; i<this.srcCalendarFiles.Count; i++)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -304,45 +304,45 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					string parDir = string.Empty;
 					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
 					
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
 
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
@@ -352,19 +352,19 @@ namespace QuadeRio
 							if (num == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,num);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ConvertCalendarFile(i,4,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					ConvertCalendarFile(i,4,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");										
 				}
 
 				// mboxWriter is released once for the whole run, not per file, and set to null so later
@@ -384,11 +384,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -406,7 +406,7 @@ namespace QuadeRio
 					this.mboxWriter.Dispose();
 					this.mboxWriter = null;
 				}
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 		}		
 
@@ -441,14 +441,14 @@ namespace QuadeRio
 					if (nRes == 4)
 					{
 						string errMsg = GlobalClass.LOADSTRING(1505);
-						DialogResult error = TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
+						TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
 						return;
 					}
 				}
 				catch{}
 				///////////////////////////////
 				int strDirLen = this.strSourceDirectory .Length;
-				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				for (int i=0; i<this.srcCalendarFiles.Count; i++)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -461,45 +461,45 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					string parDir = string.Empty;
 					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
 
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
@@ -509,19 +509,19 @@ namespace QuadeRio
 							if (num == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,num);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ConvertCalendarFile(i,7,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");		
+					ConvertCalendarFile(i,7,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");		
 				}
 				try
 				{
@@ -540,11 +540,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -562,7 +562,7 @@ namespace QuadeRio
 					this.officeConverter.CloseWord();
 				}
 				catch{}
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 		}
 		/// <summary>
@@ -592,7 +592,7 @@ namespace QuadeRio
 					if (nRes == 4)
 					{
 						string errMsg = GlobalClass.LOADSTRING(1505);
-						DialogResult error = TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
+						TopMostMessageBox.Show(errMsg, strMessageBoxCaption);
 						return;
 					}
 				}
@@ -600,7 +600,7 @@ namespace QuadeRio
 				///////////////////////////////
 				int strDirLen = this.strSourceDirectory .Length;
 				int i = 0;
-				while (i < this.srcMboxFiles.Count)
+				while (i < this.srcCalendarFiles.Count)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -613,45 +613,45 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					
 					string parDir = string.Empty;
 					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
@@ -661,19 +661,19 @@ namespace QuadeRio
 							if (num == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,num);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ConvertCalendarFile(i,8,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");										
+					ConvertCalendarFile(i,8,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");										
 					i++;
 				}
 				try
@@ -692,11 +692,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -725,7 +725,7 @@ namespace QuadeRio
 			{
 				int strDirLen = this.strSourceDirectory .Length;
 				int i = 0;
-				while (i < this.srcMboxFiles.Count)
+				while (i < this.srcCalendarFiles.Count)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -738,45 +738,45 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					
 					string parDir = string.Empty;
 					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
                         
                         try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								DirectoryInfo di = Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
@@ -786,19 +786,19 @@ namespace QuadeRio
 							if (num == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,num);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ConvertCalendarFile(i,5,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");																		
+					ConvertCalendarFile(i,5,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");																		
 					// Without this increment the same file would be reprocessed endlessly.
 					i++;
 				}
@@ -811,11 +811,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -827,7 +827,7 @@ namespace QuadeRio
 			}
 			catch(Exception err)
 			{
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 		}
 		/// <summary>
@@ -838,7 +838,7 @@ namespace QuadeRio
 			try
 			{
 				int strDirLen = this.strSourceDirectory .Length;
-				for (int i=0; i<this.srcMboxFiles.Count; i++)
+				for (int i=0; i<this.srcCalendarFiles.Count; i++)
 				{
 					if (this.blCancelProcess)
 						break;
@@ -851,46 +851,46 @@ namespace QuadeRio
 					///////////////////////////////////////
 					//Getting path and file name
 					///////////////////////////////////////
-					string mboxFileName = string.Empty;
-					int n = this.srcMboxFiles[i].ToString().LastIndexOf('\\');
+					string sourceFileName = string.Empty;
+					int n = this.srcCalendarFiles[i].ToString().LastIndexOf('\\');
 					if (n != -1)
 					{
-						mboxFileName = this.srcMboxFiles[i].ToString().Substring(n+1);
-						this.strCurrentMboxFileName = mboxFileName;
-						n = mboxFileName.ToString().LastIndexOf('.');
+						sourceFileName = this.srcCalendarFiles[i].ToString().Substring(n+1);
+						this.strCurrentFileName = sourceFileName;
+						n = sourceFileName.LastIndexOf('.');
 						if (n != -1)
-							mboxFileName = mboxFileName.ToString().Substring(0,n);
+							sourceFileName = sourceFileName.Substring(0,n);
 					}
 
 					///////////////////////////////////////
 					// Creating the folders structure
 					///////////////////////////////////////
-					string outhtmlFileName = string.Empty;
+					string outputFolder = string.Empty;
 					
 					string parDir = string.Empty;
 					int num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
 						parDir = this.strSourceDirectory.ToString().Substring(num+1);
-						outhtmlFileName = parDir;
+						outputFolder = parDir;
 						
 						try
 						{
-                            outhtmlFileName = this.txtDestinationDir.Text + @"\" + outhtmlFileName;
-							if (!Directory.Exists(outhtmlFileName))
+                            outputFolder = this.txtDestinationDir.Text + @"\" + outputFolder;
+							if (!Directory.Exists(outputFolder))
 							{
-								System.IO.DirectoryInfo di = System.IO.Directory.CreateDirectory(outhtmlFileName);
+								Directory.CreateDirectory(outputFolder);
 							}
 						}
 						catch{}
 					}
 					else
 					{
-						outhtmlFileName = this.txtDestinationDir.Text;
+						outputFolder = this.txtDestinationDir.Text;
 					}
 				
 
-					string strRelativePath = this.srcMboxFiles[i].ToString().Substring(strDirLen+1);
+					string strRelativePath = this.srcCalendarFiles[i].ToString().Substring(strDirLen+1);
 					num = this.strSourceDirectory.ToString().LastIndexOf('\\');
 					if(num!=-1)
 					{
@@ -900,19 +900,19 @@ namespace QuadeRio
 							if (num == -1)
 								break;
 							string tempStr = strRelativePath.Substring(0,num);
-							if (!Directory.Exists(outhtmlFileName+ @"\" + tempStr))
+							if (!Directory.Exists(outputFolder+ @"\" + tempStr))
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
-								System.IO.Directory.CreateDirectory(outhtmlFileName);
+								outputFolder = outputFolder + @"\" + tempStr;
+								Directory.CreateDirectory(outputFolder);
 							}
 							else
 							{
-								outhtmlFileName = outhtmlFileName + @"\" + tempStr;
+								outputFolder = outputFolder + @"\" + tempStr;
 							}
 							strRelativePath = strRelativePath.Remove(0,num+1);
 						}
 					}
-					ConvertCalendarFile(i,6,null,outhtmlFileName,this.srcMboxFiles[i].ToString(),"");													
+					ConvertCalendarFile(i,6,null,outputFolder,this.srcCalendarFiles[i].ToString(),"");													
 				}
 
 				string msg;
@@ -923,11 +923,11 @@ namespace QuadeRio
 				msg += GlobalClass.LOADSTRING(237)+this.txtDestinationDir.Text.Trim(); 
                 string outDir = this.txtDestinationDir.Text;
 				SaveSettingsToReg();
-				DialogResult result = TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
+				TopMostMessageBox.Show(msg,this.strMessageBoxCaption);
 				if (blDemo)
 				{
 					msg = GlobalClass.LOADSTRING(304);
-					result = TopMostMessageBox.Show(msg,strMessageBoxCaption);
+					TopMostMessageBox.Show(msg,strMessageBoxCaption);
 				}
 				if(Directory.Exists(outDir))
 					System.Diagnostics.Process.Start(GlobalClass.LOADSTRING(528), outDir);
@@ -939,7 +939,7 @@ namespace QuadeRio
 			}
 			catch(Exception err)
 			{
-				DialogResult result = MessageBox.Show(err.Message);
+				MessageBox.Show(err.Message);
 			}
 		}
 	}

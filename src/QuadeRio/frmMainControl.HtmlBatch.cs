@@ -20,23 +20,23 @@ namespace QuadeRio
 				int n = strSourceDirectory.Length;
 				int i = 0;
 
-				string a;
+				string sourceFileName;
 				int iPos;
 
 				string strDestination, t, strFolder, sFolder;
-				while (i<srcMboxFiles.Count)
+				while (i<srcCalendarFiles.Count)
 				{
 					if (blCancelProcess) break; 
 					// The trial limit is checked only between files, before the next one starts.
 					if (blDemo && iProcessedCount>=5) break; 
-					a = string.Empty;  
-					iPos = srcMboxFiles[i].ToString().LastIndexOf("\\"); 			
+					sourceFileName = string.Empty;  
+					iPos = srcCalendarFiles[i].ToString().LastIndexOf("\\"); 			
 					if (iPos!=-1)
 					{
-						a = srcMboxFiles[i].ToString().Substring(iPos+1); 
-						strCurrentMboxFileName = a; 	
-						iPos = a.ToString().LastIndexOf(".");
-						if (iPos!=-1) a = a.ToString().Substring(0,iPos);   
+						sourceFileName = srcCalendarFiles[i].ToString().Substring(iPos+1); 
+						strCurrentFileName = sourceFileName; 	
+						iPos = sourceFileName.LastIndexOf(".");
+						if (iPos!=-1) sourceFileName = sourceFileName.Substring(0,iPos);   
 					}
 					strDestination = string.Empty; 
 					strFolder = string.Empty; 
@@ -53,7 +53,7 @@ namespace QuadeRio
 							strDestination = txtDestinationDir.Text + "\\" + strDestination; 
 							if (!(Directory.Exists(strDestination)))
 							{
-								DirectoryInfo di=Directory.CreateDirectory(strDestination);
+								Directory.CreateDirectory(strDestination);
 							}  
 						}
 						catch 
@@ -62,9 +62,9 @@ namespace QuadeRio
 					}
 					else
 						strDestination = txtDestinationDir.Text;  
-					// Path relative to the source directory; "C:\Mail\A\B\x.mbox" gives
-					// "A\B\x.mbox". Assumes every listed file sits below strSourceDirectory.
-					sFolder = srcMboxFiles[i].ToString().Substring(n+1); 
+					// Path relative to the source directory; "C:\Mail\A\B\x.ics" gives
+					// "A\B\x.ics". Assumes every listed file sits below strSourceDirectory.
+					sFolder = srcCalendarFiles[i].ToString().Substring(n+1); 
 					iPos = strSourceDirectory.ToString().LastIndexOf("\\");
 					// Each pass appends and creates one folder segment (Mail\A, then Mail\A\B) and
 					// stops when only the file name remains.
@@ -76,13 +76,13 @@ namespace QuadeRio
 						if (!(Directory.Exists(strDestination + "\\" + t)))
 						{
 							strDestination = strDestination + "\\" + t; 
-							DirectoryInfo di=Directory.CreateDirectory(strDestination);
+							Directory.CreateDirectory(strDestination);
 						}
 						else
 							strDestination = strDestination + "\\" + t; 
 						sFolder = sFolder.Remove(0, iPos+1); 
 					}
-					ConvertCalendarFile(i, 3, null , strDestination ,srcMboxFiles[i].ToString() ,""); 
+					ConvertCalendarFile(i, 3, null , strDestination ,srcCalendarFiles[i].ToString() ,""); 
 					i++;
 				}
 				string msgString;
@@ -91,11 +91,11 @@ namespace QuadeRio
 				msgString = msgString + "\n" +  "The new WINDOWS sub folder has been created in " + txtDestinationDir.Text.Trim(); 
 				string strTarget = txtDestinationDir.Text; 				
 				EnableControls(); 
-				DialogResult dlgz = TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
+				TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
 				if (blDemo)
 				{
 					msgString = "You have converted maximum 5 emails in DEMO version. Please register.";
-					DialogResult dlgy = TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
+					TopMostMessageBox.Show(msgString,strMessageBoxCaption);  
 				}
 				if (Directory.Exists(strTarget))	
 				{

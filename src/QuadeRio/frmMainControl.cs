@@ -29,7 +29,7 @@ namespace QuadeRio
 
 		private SautinSoft.UseOffice officeConverter;
 
-		public ArrayList srcMboxFiles = new ArrayList();
+		public ArrayList srcCalendarFiles = new ArrayList();
 
 		public List<string> ListSelectedPath;
 
@@ -53,7 +53,7 @@ namespace QuadeRio
 
 		private Thread TextConversionThread;
 
-		private string strCurrentMboxFileName;
+		private string strCurrentFileName;
 
 		private ArrayList strFolderArray = new ArrayList();
 
@@ -202,7 +202,7 @@ namespace QuadeRio
 
 		private string GetFileNameFromMessage(Aspose.Email.MailMessage maDecodeMsg, int iCounter, string strSrcFileName)
 		{
-			string strFolderNameOut = string.Empty;
+			string strFileNameOut = string.Empty;
 			string strFileName = string.Empty;
 			string strFrmAddr = string.Empty;
 			string strDateDay = string.Empty;
@@ -277,7 +277,7 @@ namespace QuadeRio
 			if (iFileNaming == 0)
 			{
 				string value = string.Empty;
-				// Mode 0 uses the source file name without its extension, so "C:\a\box.mbox" gives
+				// Mode 0 uses the source file name without its extension, so "C:\a\box.ics" gives
 				// "box". A path with no backslash gives an empty name.
 				int num = strSrcFileName.LastIndexOf('\\');
 				if (num != -1)
@@ -289,50 +289,50 @@ namespace QuadeRio
 						value = value.ToString().Substring(0, num);
 					}
 				}
-				strFolderNameOut = value;
+				strFileNameOut = value;
 			}
 			else if (iFileNaming == 1)
 			{
-				strFolderNameOut = strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
+				strFileNameOut = strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
 			else if (iFileNaming == 2)
 			{
-				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay;
+				strFileNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay;
 			}
 			else if (iFileNaming == 3)
 			{
-				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
+				strFileNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear;
 			}
 			else if (iFileNaming == 4)
 			{
-				strFolderNameOut = strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
+				strFileNameOut = strDateDay + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iFileNaming == 5)
 			{
-				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(1) + strDateHour + GlobalClass.LOADSTRING(75) + strDateMinute + GlobalClass.LOADSTRING(75) + strDateSecond + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
+				strFileNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(1) + strDateHour + GlobalClass.LOADSTRING(75) + strDateMinute + GlobalClass.LOADSTRING(75) + strDateSecond + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iFileNaming == 6)
 			{
-				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
+				strFileNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
 			else if (iFileNaming == 7)
 			{
-				strFolderNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
+				strFileNameOut = strFrmAddr + GlobalClass.LOADSTRING(75) + strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateHour + strDateMinute;
 			}
 			else if (iFileNaming == 8)
 			{
-				strFolderNameOut = strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strFrmAddr;
+				strFileNameOut = strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(78) + strDateYear + GlobalClass.LOADSTRING(75) + strFileName + GlobalClass.LOADSTRING(75) + strFrmAddr;
 			}
 			else if (iFileNaming == 9)
 			{
-				strFolderNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
+				strFileNameOut = strDateYear + GlobalClass.LOADSTRING(78) + strDateMonth + GlobalClass.LOADSTRING(78) + strDateDay + GlobalClass.LOADSTRING(75) + strFrmAddr + GlobalClass.LOADSTRING(75) + strFileName;
 			}
 			else if (iFileNaming == 10)
 			{
 				// Mode 10 ignores the message content and uses only the counter passed in.
-				strFolderNameOut = iCounter.ToString();
+				strFileNameOut = iCounter.ToString();
 			}
-			return strFolderNameOut;
+			return strFileNameOut;
 		}
 
 		private void CreatePSTFile()
@@ -343,7 +343,7 @@ namespace QuadeRio
 				personalStorage = PersonalStorage.Create(txtSelectedFilePath.Text.Trim(), FileFormatVersion.Unicode);
 				personalStorage.Store.ChangeDisplayName(saveFileDialog1.FileName);
 				int length = strSourceDirectory.Length;
-				for (int i = 0; i < srcMboxFiles.Count; i++)
+				for (int i = 0; i < srcCalendarFiles.Count; i++)
 				{
 					if (blCancelProcess)
 					{
@@ -379,18 +379,18 @@ namespace QuadeRio
 					}
 					// Each source path must start with strSourceDirectory plus one separator,
 					// which is cut off here; for example "C:\Mail" and
-					// "C:\Mail\Work\2020\box.mbox" leave "Work\2020\box.mbox".
-					string str = srcMboxFiles[i].ToString().Substring(length + 1);
+					// "C:\Mail\Work\2020\box.ics" leave "Work\2020\box.ics".
+					string str = srcCalendarFiles[i].ToString().Substring(length + 1);
 					num = strSourceDirectory.ToString().LastIndexOf('\\');
 					if (num != -1)
 					{
-						if (srcMboxFiles[i].ToString().LastIndexOf('\\') != -1)
+						if (srcCalendarFiles[i].ToString().LastIndexOf('\\') != -1)
 						{
-							string value2 = srcMboxFiles[i].ToString().Substring(srcMboxFiles[i].ToString().LastIndexOf('\\') + 1);
-							strCurrentMboxFileName = value2;
+							string value2 = srcCalendarFiles[i].ToString().Substring(srcCalendarFiles[i].ToString().LastIndexOf('\\') + 1);
+							strCurrentFileName = value2;
 						}
 						// Each directory segment becomes a nested subfolder, so
-						// "Work\2020\box.mbox" yields Work, then 2020, and the loop stops at the
+						// "Work\2020\box.ics" yields Work, then 2020, and the loop stops at the
 						// file name.
 						while ((num = str.IndexOf('\\')) != -1)
 						{
@@ -402,7 +402,7 @@ namespace QuadeRio
 							str = str.Remove(0, num + 1);
 						}
 					}
-					ConvertCalendarFile(i, 0, folderInfo, "", srcMboxFiles[i].ToString(), "");
+					ConvertCalendarFile(i, 0, folderInfo, "", srcCalendarFiles[i].ToString(), "");
 				}
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
@@ -421,11 +421,11 @@ namespace QuadeRio
 					text3 = text3.Remove(num2 + 1);
 				}
 				EnableControls();
-				DialogResult num3 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
+				TopMostMessageBox.Show(text2, strMessageBoxCaption);
 				if (blDemo)
 				{
 					text2 = GlobalClass.LOADSTRING(304);
-					DialogResult num4 = TopMostMessageBox.Show(text2, strMessageBoxCaption);
+					TopMostMessageBox.Show(text2, strMessageBoxCaption);
 				}
 				if (Directory.Exists(text3))
 				{
@@ -435,7 +435,7 @@ namespace QuadeRio
 				// has already finished.
 				try
 				{
-					Process process = Process.Start(GetFileParentPath(txtSelectedFilePath.Text.Trim()));
+					Process.Start(GetFileParentPath(txtSelectedFilePath.Text.Trim()));
 				}
 				catch
 				{
@@ -449,7 +449,7 @@ namespace QuadeRio
 				{
 					personalStorage.Dispose();
 				}
-				DialogResult num5 = MessageBox.Show(ex.Message);
+				MessageBox.Show(ex.Message);
 				EnableControls();
 			}
 		}
@@ -474,7 +474,7 @@ namespace QuadeRio
 			string[] files = rdbFiles.Checked ? picked : Directory.GetFiles(picked[0], "*", SearchOption.AllDirectories);
 			Array.Sort(files);
 			strSourceDirectory = ToBackslashPath(rdbFiles.Checked ? Path.GetDirectoryName(picked[0]) : picked[0]);
-			srcMboxFiles.Clear();
+			srcCalendarFiles.Clear();
 			dataGridView1.Rows.Clear();
 			foreach (string file in files)
 			{
@@ -482,7 +482,7 @@ namespace QuadeRio
 				if (extension == ".ics" || extension == ".vcs")
 				{
 					string path = ToBackslashPath(file);
-					srcMboxFiles.Add(path);
+					srcCalendarFiles.Add(path);
 					dataGridView1.Rows.Add(path);
 				}
 			}
