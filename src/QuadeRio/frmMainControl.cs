@@ -128,19 +128,18 @@ namespace QuadeRio
 			Graphics graphics = CreateGraphics();
 			// Half the form width minus half the title width is the space left of a centered
 			// title.
-			float num = (float)(base.Width / 2);
-			float num2 = 0f;
-			num2 += graphics.MeasureString(base.Text.Trim(), Font).Width / 2f;
-			float num3 = num - num2;
+			float halfWidth = base.Width / 2;
+			float halfTitleWidth = graphics.MeasureString(base.Text.Trim(), Font).Width / 2f;
+			float space = halfWidth - halfTitleWidth;
 			double width = graphics.MeasureString(GlobalClass.LOADSTRING(1), Font).Width;
-			string text = GlobalClass.LOADSTRING(1);
+			string padding = GlobalClass.LOADSTRING(1);
 			// Copies of the padding string are added while their total width stays below that
 			// space, which pushes the title toward the center.
-			for (double num4 = 0.0; num4 + width < (double)num3; num4 += width)
+			for (double paddingWidth = 0.0; paddingWidth + width < space; paddingWidth += width)
 			{
-				text += GlobalClass.LOADSTRING(1);
+				padding += GlobalClass.LOADSTRING(1);
 			}
-			base.Text = text + base.Text.Trim();
+			base.Text = padding + base.Text.Trim();
 			graphics.Dispose();
 		}
 
@@ -182,10 +181,10 @@ namespace QuadeRio
 			OutLookFormat = GlobalClass.LOADSTRING(4);
 			// The default output name carries a timestamp, so repeated runs do not propose the
 			// same file.
-			string text = DateTime.Now.ToString(GlobalClass.LOADSTRING(17));
-			string text2 = GlobalClass.LOADSTRING(50) + text;
-			saveFileDialog1.FileName = text2;
-			txtSelectedFilePath.Text = txtSelectedFilePath.Text + GlobalClass.LOADSTRING(63) + text2 + GlobalClass.LOADSTRING(66);
+			string timestamp = DateTime.Now.ToString(GlobalClass.LOADSTRING(17));
+			string fileName = GlobalClass.LOADSTRING(50) + timestamp;
+			saveFileDialog1.FileName = fileName;
+			txtSelectedFilePath.Text = txtSelectedFilePath.Text + GlobalClass.LOADSTRING(63) + fileName + GlobalClass.LOADSTRING(66);
 			// Each removal shifts the later items down, so removing index 5 six times drops items
 			// 5 to 10 and keeps only the first five choices. The list needs at least eleven items.
 			if (!blProfessionalEd)
@@ -407,29 +406,29 @@ namespace QuadeRio
 				// The storage is closed before the result is reported and its folder is opened.
 				personalStorage.Dispose();
 				personalStorage = null;
-				string text2 = (blCancelProcess ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
-				text2 += GlobalClass.LOADSTRING(237);
-				text2 += txtSelectedFilePath.Text.Trim();
-				string text3 = string.Empty;
+				string msg = (blCancelProcess ? GlobalClass.LOADSTRING(129) : GlobalClass.LOADSTRING(168));
+				msg += GlobalClass.LOADSTRING(237);
+				msg += txtSelectedFilePath.Text.Trim();
+				string outDir = string.Empty;
 				// This keeps the directory part with its trailing backslash; for example
 				// "C:\Out\x.pst" gives "C:\Out\". With no backslash it stays empty and no folder
 				// is opened.
 				int num2 = txtSelectedFilePath.Text.LastIndexOf('\\');
 				if (num2 != -1)
 				{
-					text3 = txtSelectedFilePath.Text.Substring(0);
-					text3 = text3.Remove(num2 + 1);
+					outDir = txtSelectedFilePath.Text.Substring(0);
+					outDir = outDir.Remove(num2 + 1);
 				}
 				EnableControls();
-				TopMostMessageBox.Show(text2, strMessageBoxCaption);
+				TopMostMessageBox.Show(msg, strMessageBoxCaption);
 				if (blDemo)
 				{
-					text2 = GlobalClass.LOADSTRING(304);
-					TopMostMessageBox.Show(text2, strMessageBoxCaption);
+					msg = GlobalClass.LOADSTRING(304);
+					TopMostMessageBox.Show(msg, strMessageBoxCaption);
 				}
-				if (Directory.Exists(text3))
+				if (Directory.Exists(outDir))
 				{
-					Process.Start(GlobalClass.LOADSTRING(528), text3);
+					Process.Start(GlobalClass.LOADSTRING(528), outDir);
 				}
 				// A failure to open the output location is ignored, because the conversion itself
 				// has already finished.
