@@ -159,7 +159,7 @@ namespace QuadeRio
 			CenterTitle();
 		}
 
-		private bool InitializeControls()
+		private void InitializeControls()
 		{
 			if (blDemo)
 			{
@@ -196,7 +196,6 @@ namespace QuadeRio
 				comboSaveFormat.Items.RemoveAt(5);
 				comboSaveFormat.Items.RemoveAt(5);
 			}
-			return true;
 		}
 
 		private string GetFileNameFromMessage(Aspose.Email.MailMessage maDecodeMsg, int iCounter, string strSrcFileName)
